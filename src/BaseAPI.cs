@@ -1,0 +1,172 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Networking;
+
+public class BaseAPI : MonoBehaviour
+{
+    public IEnumerator GetRequest(string uri, KeyValuePair<string, string>[] data, Action<string> Successfull,
+        Action<string> Error)
+    {
+        string FnalUrl = ServerHandler.instance.Serveraddsress + uri;
+        if (ServerHandler.instance.showDebug)
+        {
+            Debug.Log(FnalUrl);
+        }
+
+        using (UnityWebRequest webRequest = UnityWebRequest.Get(FnalUrl))
+        {
+            foreach (var item in data)
+            {
+                webRequest.SetRequestHeader(item.Key, item.Value);
+            }
+
+            yield return webRequest.SendWebRequest();
+
+            if (webRequest.isNetworkError)
+            {
+                Debug.Log(FnalUrl);
+                Debug.Log("Error: " + webRequest.error);
+                Error?.Invoke(webRequest.error);
+            }
+            else
+            {
+                if (ServerHandler.instance.showDebug)
+                {
+                    Debug.Log(FnalUrl);
+                }
+
+                if (ServerHandler.instance.showDebug)
+                {
+                    Debug.Log("Received: " + webRequest.downloadHandler.text);
+                }
+
+                Successfull?.Invoke(webRequest.downloadHandler.text);
+            }
+        }
+    }
+
+    public IEnumerator Post(string uri, KeyValuePair<string, string>[] data, Action<string> successfull, Action<string> error)
+    {
+        string FnalUrl = ServerHandler.instance.Serveraddsress + uri;
+        WWWForm form = new WWWForm();
+
+        using (UnityWebRequest www = UnityWebRequest.Post(FnalUrl, form))
+        {
+            www.SetRequestHeader("Content-Type", "application/json");
+            www.SetRequestHeader("Accept", "application/json");
+            if (!string.IsNullOrEmpty(ServerHandler.instance.Token))
+            {
+                www.SetRequestHeader("Authorization", "Bearer " +ServerHandler.instance.Token);
+            }
+
+            
+            if (data != null)
+            {
+                foreach (var item in data)
+                {
+                    
+                    Debug.Log("post add data: "+item.Key);
+                    form.AddField(item.Key, item.Value);
+                }
+            }
+            
+            
+
+            yield return www.SendWebRequest();
+
+            if (www.isNetworkError || www.isHttpError)
+            {
+                Debug.Log(FnalUrl);
+                Debug.LogError("error=" + www.error);
+                error?.Invoke(www.downloadHandler.text);
+            }
+            else
+            {
+                if (ServerHandler.instance.showDebug)
+                {
+                    Debug.Log(FnalUrl);
+                }
+
+                successfull?.Invoke(www.downloadHandler.text);
+            }
+        }
+    }
+
+    public IEnumerator PostJsonRequest(string url, string json,Action<string> successfull, Action<string> error,bool addtoken=true)
+    {
+        string FnalUrl = ServerHandler.instance.Serveraddsress + url;
+        
+        if (ServerHandler.instance.showDebug)
+        {
+            Debug.Log(FnalUrl);
+        }
+        UnityWebRequest uwr = new UnityWebRequest(FnalUrl, "POST");
+        byte[] jsonToSend = new System.Text.UTF8Encoding().GetBytes(json);
+        uwr.uploadHandler = new UploadHandlerRaw(jsonToSend);
+        uwr.downloadHandler =  new DownloadHandlerBuffer();
+        uwr.SetRequestHeader("Content-Type", "application/json");
+        uwr.SetRequestHeader("Accept", "application/json");
+        if (!string.IsNullOrEmpty(ServerHandler.instance.Token))
+        {
+            if (addtoken)
+            {
+                uwr.SetRequestHeader("Authorization", "Bearer " +ServerHandler.instance.Token);
+                
+            }
+        }
+
+        yield return uwr.SendWebRequest();
+
+        if (uwr.isNetworkError || uwr.isHttpError)
+        {
+            Debug.Log(FnalUrl);
+            Debug.LogError("Error While Sending: " + uwr.error);
+            error?.Invoke(uwr.downloadHandler.text);
+        }
+        else
+        {
+            if (ServerHandler.instance.showDebug)
+            {
+                Debug.Log(FnalUrl);
+            }
+
+            if (ServerHandler.instance.showDebug)
+            {
+                Debug.Log("Received: " + uwr.downloadHandler.text);
+            }
+            successfull?.Invoke(uwr.downloadHandler.text);
+
+            
+        }
+    }
+    
+    public IEnumerator PutRequest(string url,string json,  Action<string> onSucessful, Action<string> onFailed)
+    {
+        byte[] jsonToSend = new System.Text.UTF8Encoding().GetBytes(json);
+        string FnalUrl = ServerHandler.instance.Serveraddsress + url;
+        
+        UnityWebRequest uwr = UnityWebRequest.Put(FnalUrl,jsonToSend);
+        uwr.downloadHandler =  new DownloadHandlerBuffer();
+        uwr.SetRequestHeader("Content-Type", "application/json");
+        uwr.SetRequestHeader("Accept", "application/json");
+
+        
+        if (!string.IsNullOrEmpty(ServerHandler.instance.Token))
+        {
+            uwr.SetRequestHeader("Authorization", "Bearer " +ServerHandler.instance.Token);
+        }
+
+        yield return uwr.SendWebRequest();
+        if (uwr.isNetworkError)
+        {
+            Debug.Log("Error While Sending PutRequest: " + uwr.error);
+        }
+        else
+        {
+            Debug.Log("Received PutRequest: " + uwr.downloadHandler.text);
+        }
+        
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+using TMPro;
+public class MessageBox : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class RowCollider : MonoBehaviour
+{
+    public GameObject g1;
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}

@@ -1,0 +1,164 @@
+using System.Collections.Generic;
+using Photon.Pun;
+using UnityEngine;
+
+
+[System.Serializable]
+public class RowInitData
+{
+    public int count;
+    public int PlayerID;
+}
+
+public class BoardData
+{
+    public List<RowInitData> rowInitData;
+
+    public bool isClockwise ;
+    public int winnerRowId ;
+    public int fineRowId;
+}
+
+public class RowController : MonoBehaviour
+{
+    public List<GameObject> RowPos;
+    public List<PieceKeeper> RowList;
+    public List<RowInitData> rowInitData;
+    
+    public static RowController instance;
+    public GameObject rowPrefab;
+    public Texture[] playerTextures;
+    public PieceKeeper[] winnerPos;
+    public PieceKeeper[] FinePos;
+    
+    
+    private void Awake()
+    {
+        instance = this;
+    }
+
+    void Start()
+    {
+
+
+    }
+
+    public static void FillBoard()
+    {
+        instance.FillBoardfor();
+    }
+
+    public void FillBoardfor()
+    {
+        Debug.Log("----------------------FillBoardfor");
+        for (int i = 0; i < RowPos.Count; i++)
+        {
+            GameObject go = Instantiate(rowPrefab);
+            go.transform.SetParent(RowPos[i].transform);
+            go.transform.localPosition = Vector3.zero;
+            go.SetActive(true);
+            go.transform.rotation =  RowPos[i].transform.rotation; 
+
+            PieceKeeper pieceKeeper = go.GetComponent<PieceKeeper>();
+            RowList.Add(pieceKeeper);
+            pieceKeeper.RowId = i;
+
+            int count = (rowInitData[i].count);
+            
+            if (!OnlineTurnController.Instance.inOnlineGame) //offline game
+            {
+                pieceKeeper.FillInitPiece(count, rowInitData[i].PlayerID, rowInitData[i].PlayerID);
+            }else
+            {
+                if (PhotonNetwork.IsMasterClient)
+                {
+                    pieceKeeper.FillInitPiece(count, rowInitData[i].PlayerID, rowInitData[i].PlayerID);
+                }
+                else
+                {
+                    int finalID = (rowInitData[i].PlayerID == 0 ? 1 : 0);
+                    pieceKeeper.FillInitPiece(count, rowInitData[i].PlayerID, finalID );
+                    
+                }
+                
+            }
+
+        }
+    }
+    
+    public void FillPreviousBoard(bool makeForWhite)
+    {
+        Debug.Log("----------------------FillPreviousBoard");
+
+        string boardString =
+                PhotonHandlerBackgammon.instance.GetRoomCustomProperty(PhotonHandlerBackgammon.RoomKeys.boardData);
+
+
+        if (boardString == null)
+        {
+            FillBoardfor();
+            return;
+        }else if (boardString == "")
+        {
+            FillBoardfor();
+            return;
+        }
+        
+        // get data from server 
+        TableData.FillRowData(boardString);
+        
+        
+        // Render Whole Board 
+        for (int i = 0; i < RowPos.Count; i++)
+        {
+            GameObject go = Instantiate(rowPrefab);
+            go.transform.SetParent(RowPos[i].transform);
+            go.transform.localPosition = Vector3.zero;
+            go.SetActive(true);
+            go.transform.rotation =  RowPos[i].transform.rotation; 
+
+            PieceKeeper pieceKeeper = go.GetComponent<PieceKeeper>();
+            RowList.Add(pieceKeeper);
+            pieceKeeper.RowId = i;
+        }
+        
+        for (int i = 0; i < TableData.instance.boardPieceData.rowData.Count; i++)
+        {
+
+            for (int j = 0; j < TableData.instance.boardPieceData.rowData[i].pieceData.Count; j++)
+            {
+                TableData.PieceData pieceData =  TableData.instance.boardPieceData.rowData[i].pieceData[j]; 
+                int finalID = pieceData.pid;
+                if (makeForWhite == false)
+                {
+                    finalID = (pieceData.pid == 0 ? 1 : 0);
+                }
+                RowList[i].CreatePiece(pieceData.ID, pieceData.pid, finalID );
+            }
+                
+        }
+        
+        
+        
+        
+    }
+
+    void Update()
+    {
+    }
+
+    public static void HideAllLights()
+    {
+        foreach (var VARIABLE in instance.RowList)
+        {
+            VARIABLE.LightIndicators.SetActive(false);
+        }
+    }
+
+    public GameObject GetFinePiece(int playerId)
+    {
+        var finePieceRowPieceKeeper = FinePos[playerId];
+                
+        return finePieceRowPieceKeeper.GetPlayablePiece(playerId);
+    }
+}

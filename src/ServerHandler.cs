@@ -1,0 +1,47 @@
+using UnityEngine;
+
+public class ServerHandler : MonoBehaviour
+{
+    public static ServerHandler instance;
+    public string Serveraddsress;
+    private void Start()
+    {
+        instance = this;
+        DontDestroyOnLoad(this.gameObject);
+        Token =  PlayerPrefs.GetString("token", "");
+    }
+
+    private void Update()
+    {
+
+    }
+
+    public static T GetClass<T>() where T : MonoBehaviour
+    {
+        T tmp = instance.GetComponent<T>();
+        if (tmp != null) { return tmp; }
+        else { return instance.gameObject.AddComponent<T>(); }
+    }
+
+#if UNITY_EDITOR
+    [ContextMenu("ClearToken")]
+    public void ClearToken() { PlayerPrefs.DeleteKey("token"); }
+#endif
+
+    public string Token;
+
+    public string GetToken() {
+        if (string.IsNullOrEmpty(Token))
+        {
+            Token = PlayerPrefs.GetString("token", "");
+        }
+        return Token; 
+    }
+
+    public void SetToken(string token) { PlayerPrefs.SetString("token", token); Token = token; }
+
+    public bool showDebug;
+    public bool workOffline;
+
+
+}

@@ -1,0 +1,79 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class TableData : MonoBehaviour
+{
+    [System.Serializable]
+    public class PieceData
+    {
+        public int pid;
+        public int ID;
+    }
+    
+    [System.Serializable]
+    public class RowData
+    {
+        public List<PieceData> pieceData;
+    }
+
+    [System.Serializable]
+    public class BoardPieceData
+    {
+        public List<RowData> rowData;
+    }
+
+    public BoardPieceData boardPieceData;
+    public RowController rowController;
+
+    public static TableData instance;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        instance = this;
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        
+    }
+
+    // send string
+    public static string FillBoardPieceData()
+    {
+        // Rebuilds the snapshot on every call: one RowData per RowList entry in order, each
+        // listing player id and piece id in child order.
+        instance.boardPieceData = new BoardPieceData();
+        instance.boardPieceData.rowData = new List<RowData>();
+
+        for (int i = 0; i < instance.rowController.RowList.Count; i++) {
+            RowData rw = new RowData();
+            instance.boardPieceData.rowData.Add(rw);
+
+            rw.pieceData = new List<PieceData>();
+            foreach (GameObject item in instance.rowController.RowList[i].GetAllChild())
+            {
+                PieceData td = new PieceData();
+                // Every row child must carry a Piece component.
+                td.pid = item.GetComponent<Piece>().playerID;
+                td.ID = item.GetComponent<Piece>().id;
+                rw.pieceData.Add(td);   
+            }
+        }
+
+        string str = Newtonsoft.Json.JsonConvert.SerializeObject(instance.boardPieceData);
+        return str;
+
+    }
+
+    // resive string
+    public static void FillRowData(string str) {
+
+        // Only replaces boardPieceData. No pieces are moved here.
+        instance.boardPieceData = Newtonsoft.Json.JsonConvert.DeserializeObject<BoardPieceData>(str);
+
+
+    }
+
+}
