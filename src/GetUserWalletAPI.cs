@@ -71,7 +71,7 @@ public class GetUserWalletAPI: BaseAPI
                 }
             });
             
-            onSucessful(txt);
+            onSucessful?.Invoke(txt);
 
             if (OnTALDAVIOUpdate != null)
             {

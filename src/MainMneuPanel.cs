@@ -43,7 +43,7 @@ public class MainMneuPanel : MonoBehaviour
 
         }
 
-        ServerHandler.GetClass<GetUserWalletAPI>().OnECGUpdate += (str) =>
+        ServerHandler.GetClass<GetUserWalletAPI>().OnTALDAVIOUpdate += (str) =>
         {
             ecgCoin.text = str;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using BackgammonEngine;
 using System.Collections;
 #region Class MovePieces
 public class MovePieces : MonoBehaviour

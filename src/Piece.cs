@@ -48,7 +48,7 @@ public class Piece : MonoBehaviour
         }
     }
 
-    public void SimpleGotoRowID(int rowid,bool autoMovement, System.Action finished)
+    public void SimpleGotoRowID(int rowid,bool autoMovement, System.Action finished = null)
     {
         Debug.Log("SimpleGotoRowID" + rowid);
         if (rowid == -2)
@@ -118,7 +118,7 @@ public class Piece : MonoBehaviour
     }
 
 
-    public void GotoRowID(int rowid,bool autoMovement, System.Action finished)
+    public void GotoRowID(int rowid,bool autoMovement, System.Action finished = null)
     {
         if (rowid == -2)
         {

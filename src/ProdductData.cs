@@ -56,7 +56,7 @@ public class ProdductData : MonoBehaviour
             {
                 this.ButtonText.text = "IN USE";
             }
-            if (state == GetUserProductsApI.ProductStateEnum.Buy)
+            if (state == GetUserProductsApI.ProductStateEnum.none)
                 this.ButtonText.text = "BUY";
         }
         else
@@ -74,7 +74,7 @@ public class ProdductData : MonoBehaviour
 
     public void ButtonClick()
     {
-        if (state == GetUserProductsApI.ProductStateEnum.Buy)
+        if (state == GetUserProductsApI.ProductStateEnum.none)
         {
             ServerHandler.GetClass<BuyProductAPI>().BuyProduct(productID.ToString(), (string str) =>
             {
@@ -83,7 +83,7 @@ public class ProdductData : MonoBehaviour
             }, (str) =>
             {
                 Debug.Log(str);
-                MainMenuController.instance.noMoneyCarging.Setup(ServerHandler.GetClass<BuyProductAPI>().needcoin.wallet.usdt != 0 ? "USDT" : "ECG");
+                MainMenuController.instance.noMoneyCarging.Setup(ServerHandler.GetClass<BuyProductAPI>().needcoin.wallet.usdt != 0 ? "USDT" : "TALDAVIO");
             });
         }
         else if (state == GetUserProductsApI.ProductStateEnum.Owned)

@@ -25,10 +25,10 @@ public class ProductPage : MonoBehaviour
         ServerHandler.GetClass<GetUserWalletAPI>().GetUserWalletFunc((string str1) =>
         {
             int currentUSDT = int.Parse(ServerHandler.GetClass<GetUserWalletAPI>().GetUSDT());
-            int currentECG = int.Parse(ServerHandler.GetClass<GetUserWalletAPI>().GetECG());
+            int currentECG = int.Parse(ServerHandler.GetClass<GetUserWalletAPI>().GetTALDAVIO());
 
             int remainsUSDT = ServerHandler.GetClass<BuyProductAPI>().needcoin.wallet.usdt;
-            int remainsECG = ServerHandler.GetClass<BuyProductAPI>().needcoin.wallet.ecg;
+            int remainsECG = ServerHandler.GetClass<BuyProductAPI>().needcoin.wallet.taldavio;
 
             Debug.Log(string.Format("currentUSDT={0}    remainsUSDT={1}", currentUSDT, remainsUSDT) + string.Format(" currentECG={0}    remainsECG={1}", currentECG, remainsECG));
 
@@ -45,7 +45,7 @@ public class ProductPage : MonoBehaviour
             }
             else if (remainsECG > currentECG)
             {
-                ServerHandler.GetClass<ChargeWalletAPI>().ChargeWallet(remainsECG, MoneyType.ecg, (string str) =>
+                ServerHandler.GetClass<ChargeWalletAPI>().ChargeWallet(remainsECG, MoneyType.taldavio, (string str) =>
                 {
                     targetURL = ServerHandler.GetClass<ChargeWalletAPI>().URL;
                     chargeWalletButton.interactable = true;

@@ -23,10 +23,8 @@ public class ServerHandler : MonoBehaviour
         else { return instance.gameObject.AddComponent<T>(); }
     }
 
-#if UNITY_EDITOR
     [ContextMenu("ClearToken")]
     public void ClearToken() { PlayerPrefs.DeleteKey("token"); }
-#endif
 
     public string Token;
 

@@ -30,9 +30,9 @@ public class urlchecker : MonoBehaviour
 
 
         Debug.Log("uri.Query received=" + !string.IsNullOrEmpty(uri.Query));
-        // Only this exact prefix is removed, with no URL decoding: "?action=login&token=abc" gives
-        // "abc"; any other query stays whole, leading "?" included.
-        string token = uri.Query.Replace("?action=login&token=", "");
+        // Only a query with this exact prefix carries a token, taken with no URL decoding:
+        // "?action=login&token=abc" gives "abc"; any other query gives none.
+        string token = uri.Query.StartsWith("?action=login&token=") ? uri.Query.Replace("?action=login&token=", "") : "";
         Debug.Log("token received=" + !string.IsNullOrEmpty(token));
         if (!string.IsNullOrEmpty(token))
         {

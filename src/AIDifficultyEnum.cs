@@ -1,0 +1,6 @@
+public enum AIDifficultyEnum
+{
+    Easy,
+    Medium,
+    Hard
+}

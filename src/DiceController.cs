@@ -1,0 +1,76 @@
+using System.Collections;
+using Photon.Pun;
+using UnityEngine;
+
+/// <summary>
+/// Throws the two dice and hands their values to the round. In an online match the thrower sends
+/// the values to the other side, which shows the same roll.
+/// </summary>
+public class DiceController : MonoBehaviour
+{
+    public static DiceController instance;
+    public Throwball[] Dices = new Throwball[2];
+    public PhotonView pv;
+
+    int[] opponentDices;
+
+    void Awake()
+    {
+        instance = this;
+    }
+
+    public static void ToastDices()
+    {
+        instance.StartCoroutine(instance.ToastDicesIE());
+    }
+
+    IEnumerator ToastDicesIE()
+    {
+        foreach (Throwball dice in Dices)
+        {
+            dice.ToastDice2();
+        }
+        while (Dices[0].state != Throwball.DiceStateEnum.finished || Dices[1].state != Throwball.DiceStateEnum.finished)
+        {
+            yield return null;
+        }
+        int[] numbers = { Dices[0].guessUpperSide.UpperSideNum, Dices[1].guessUpperSide.UpperSideNum };
+        if (OnlineTurnController.Instance.inOnlineGame)
+        {
+            pv.RPC("OpponentDicesRPC", RpcTarget.Others, numbers[0], numbers[1]);
+        }
+        ShowDices(numbers);
+    }
+
+    void ShowDices(int[] numbers)
+    {
+        MovePieces.instance.roundData.FillDiceNumber(numbers);
+        SoundDatabase.instance.DieceHitBoard();
+        MovePieces.instance.dicesTosteFinished = true;
+    }
+
+    [PunRPC]
+    public void OpponentDicesRPC(int first, int second)
+    {
+        opponentDices = new[] { first, second };
+    }
+
+    /// <summary>
+    /// On the side that waits: shows the opponent's roll once its values have come.
+    /// </summary>
+    public static void WaitforToastDicesForOpponent()
+    {
+        instance.StartCoroutine(instance.WaitforToastDicesForOpponentIE());
+    }
+
+    IEnumerator WaitforToastDicesForOpponentIE()
+    {
+        while (opponentDices == null)
+        {
+            yield return null;
+        }
+        int[] numbers = opponentDices;
+        opponentDices = null;
+        ShowDices(numbers);
+    }
+}

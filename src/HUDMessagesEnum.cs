@@ -1,0 +1,11 @@
+public enum HUDMessagesEnum
+{
+    OpponentStart,
+    YouStart,
+    YourTurn,
+    PlayerChooseColorBlack,
+    PlayerIsThinking,
+    OpponentChooseColorBlack,
+    OpponentIsThinking,
+    OpponentDisconnected
+}

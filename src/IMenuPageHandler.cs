@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface IMenuPageHandler
+{
+    void _show();
+    void _close();
+    MonoBehaviour GetMono();
+}

@@ -1,0 +1,6 @@
+public enum MatchType
+{
+    Offline_VSComputer,
+    Offline_VSPlayer,
+    Online
+}

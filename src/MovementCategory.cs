@@ -1,0 +1,10 @@
+public enum MovementCategory
+{
+    NotDetected,
+    ExitingPiece,
+    GotoSameColor1Piece,
+    GotoSameColorLotPiece,
+    GotoDiffColor1Piece,
+    GotoEmptyRow,
+    UnDo
+}
