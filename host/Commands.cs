@@ -64,19 +64,20 @@ public static class Commands
     public static string Show()
     {
         var sb = new StringBuilder("scene " + EngineHost.sceneIndex + "\n");
-        foreach (var go in EngineHost.Objects.ToList())
+        var shown = EngineHost.Objects.Where(go => go != null && !EngineHost.IsPrefab(go) && go.activeInHierarchy).ToList();
+        foreach (var go in shown)
         {
-            if (go == null || EngineHost.IsPrefab(go) || !go.activeInHierarchy) continue;
+            string name = shown.Count(o => o.name == go.name) > 1 && go.transform.parent != null ? go.transform.parent.name + "/" + go.name : go.name;
             foreach (var c in go.GetComponents<Component>())
             {
                 switch (c)
                 {
-                    case TMP_Text t: sb.Append($"  {go.name}: {t.text}\n"); break;
-                    case Text t: sb.Append($"  {go.name}: {t.text}\n"); break;
-                    case TMP_InputField f: sb.Append($"  input {go.name}: \"{f.text}\"\n"); break;
-                    case Button b: sb.Append($"  button {go.name}{(b.interactable ? "" : " (cannot be pressed)")}\n"); break;
+                    case TMP_Text t: sb.Append($"  {name}: {t.text}\n"); break;
+                    case Text t: sb.Append($"  {name}: {t.text}\n"); break;
+                    case TMP_InputField f: sb.Append($"  input {name}: \"{f.text}\"\n"); break;
+                    case Button b: sb.Append($"  button {name}{(b.interactable ? "" : " (cannot be pressed)")}\n"); break;
                     case Image i when i.sprite != null:
-                        sb.Append($"  {go.name}: [{i.sprite.name}]{(i.fillAmount != 1 ? " fill " + i.fillAmount.ToString("0.00", CultureInfo.InvariantCulture) : "")}\n");
+                        sb.Append($"  {name}: [{i.sprite.name}]{(i.fillAmount != 1 ? " fill " + i.fillAmount.ToString("0.00", CultureInfo.InvariantCulture) : "")}\n");
                         break;
                 }
             }

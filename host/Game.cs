@@ -12,6 +12,7 @@ public static class Game
     {
         settings = hostSettings;
         EngineHost.Reset();
+        PhotonNetwork.Disconnect();
         PlayerPrefs.FilePath = settings.Prefs;
         Application.version = settings.Version;
         Application.absoluteURL = settings.PageUrl;

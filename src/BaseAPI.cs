@@ -162,10 +162,12 @@ public class BaseAPI : MonoBehaviour
         if (uwr.isNetworkError)
         {
             Debug.Log("Error While Sending PutRequest: " + uwr.error);
+            onFailed?.Invoke(uwr.error);
         }
         else
         {
             Debug.Log("Received PutRequest: " + uwr.downloadHandler.text);
+            onSucessful?.Invoke(uwr.downloadHandler.text);
         }
         
     }

@@ -79,7 +79,7 @@ public class ProdductData : MonoBehaviour
             ServerHandler.GetClass<BuyProductAPI>().BuyProduct(productID.ToString(), (string str) =>
             {
                 UpdateState();
-                ServerHandler.GetClass<GetUserWalletAPI>().UpdateUI();
+                MainMenuController.instance.UpdateWallet();
             }, (str) =>
             {
                 Debug.Log(str);

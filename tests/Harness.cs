@@ -65,3 +65,17 @@ public static class TestGame
         Assert.Equal(1, EngineHost.sceneIndex);
     }
 }
+
+/// <summary>What the game prints on stdout (Application.OpenURL, sounds) while an action runs.</summary>
+public static class Stdout
+{
+    public static string During(Action action)
+    {
+        var old = Console.Out;
+        var writer = new StringWriter();
+        Console.SetOut(writer);
+        try { action(); }
+        finally { Console.SetOut(old); }
+        return writer.ToString();
+    }
+}

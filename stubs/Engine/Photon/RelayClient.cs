@@ -1,6 +1,7 @@
 // Stand-in for the Photon client's connection: one JSON message a line over TCP to the relay in
 // stubs/Server. A reader thread queues what arrives; it is handled on the main thread at the start
-// of a frame, where the callbacks run.
+// of a frame, where the callbacks run. A frame waits for the answer to a connect, join, create or
+// leave that is under way, so it arrives in the next frame, as a web request's does.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -69,6 +70,7 @@ namespace Photon.Pun
         volatile bool closed;
         long lastPing = -1000;
         int viewCounter;
+        int awaiting = 1;
         internal bool connected, busy;
         internal Room room;
         internal Photon.Realtime.Player local;
@@ -100,6 +102,7 @@ namespace Photon.Pun
 
         internal void Send(string op, Dictionary<string, object> data)
         {
+            if (op == "join" || op == "joinRandom" || op == "create" || op == "leave") awaiting++;
             var message = new JObject { ["op"] = op };
             if (data != null)
                 foreach (var kv in data)
@@ -145,6 +148,12 @@ namespace Photon.Pun
                 lastPing = clock.ElapsedMilliseconds;
                 Send("ping", new Dictionary<string, object> { ["t"] = lastPing });
             }
+            var waited = Stopwatch.StartNew();
+            while (!closed && awaiting > 0 && waited.ElapsedMilliseconds < 3000)
+            {
+                if (inbox.TryDequeue(out var m)) Handle(m);
+                else Thread.Sleep(1);
+            }
             while (!closed && inbox.TryDequeue(out var m)) Handle(m);
         }
 
@@ -153,6 +162,7 @@ namespace Photon.Pun
             switch (m.Value<string>("op"))
             {
                 case "welcome":
+                    awaiting--;
                     connected = true;
                     local = Learn(m["player"]);
                     PhotonNetwork.Callback<IConnectionCallbacks>(c => c.OnConnected());
@@ -161,6 +171,7 @@ namespace Photon.Pun
                 case "stats": countOfPlayers = m.Value<int>("count"); break;
                 case "pong": ping = (int)(clock.ElapsedMilliseconds - m.Value<long>("t")); break;
                 case "joined":
+                    awaiting--;
                     busy = false;
                     var r = m["room"];
                     room = new Room { Name = r.Value<string>("name"), MasterClientId = r.Value<int>("master"), MaxPlayers = r.Value<int>("max") };
@@ -173,10 +184,12 @@ namespace Photon.Pun
                     foreach (var s in m["spawns"]) Handle((JObject)s);
                     break;
                 case "joinFailed":
+                    awaiting--;
                     busy = false;
                     PhotonNetwork.Callback<IMatchmakingCallbacks>(c => c.OnJoinRoomFailed(32758, m.Value<string>("message")));
                     break;
                 case "randomFailed":
+                    awaiting--;
                     busy = false;
                     PhotonNetwork.Callback<IMatchmakingCallbacks>(c => c.OnJoinRandomFailed(32760, "No match found"));
                     break;
@@ -220,6 +233,7 @@ namespace Photon.Pun
                     PhotonNetwork.Callback<IOnEventCallback>(c => c.OnEvent(data));
                     break;
                 case "left":
+                    awaiting--;
                     busy = false;
                     room = null;
                     foreach (var v in Views().Where(v => v.ownerActor != 0).ToList()) UnityEngine.Object.DestroyImmediate(v.gameObject);
@@ -227,6 +241,7 @@ namespace Photon.Pun
                     PhotonNetwork.Callback<IConnectionCallbacks>(c => c.OnConnectedToMaster());
                     break;
                 case "_closed":
+                    awaiting = 0;
                     bool wasConnected = connected;
                     Close();
                     PhotonNetwork.Callback<IConnectionCallbacks>(c => c.OnDisconnected(wasConnected ? DisconnectCause.ServerTimeout : DisconnectCause.ExceptionOnConnect));
