@@ -52,3 +52,11 @@ public static class Build
     public static Sprite[] Sprites(string prefix, int count) =>
         Enumerable.Range(0, count).Select(i => new Sprite(prefix + i)).ToArray();
 }
+
+/// <summary>Sets a private [SerializeField] field, as the Inspector does.</summary>
+public static class Inspector
+{
+    public static void Set(object target, string field, object value) =>
+        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public)
+            .SetValue(target, value);
+}

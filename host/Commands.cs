@@ -64,10 +64,11 @@ public static class Commands
     public static string Show()
     {
         var sb = new StringBuilder("scene " + EngineHost.sceneIndex + "\n");
-        var shown = EngineHost.Objects.Where(go => go != null && !EngineHost.IsPrefab(go) && go.activeInHierarchy).ToList();
+        var scene = EngineHost.Objects.Where(go => go != null && !EngineHost.IsPrefab(go)).ToList();
+        var shown = scene.Where(go => go.activeInHierarchy).ToList();
         foreach (var go in shown)
         {
-            string name = shown.Count(o => o.name == go.name) > 1 && go.transform.parent != null ? go.transform.parent.name + "/" + go.name : go.name;
+            string name = scene.Count(o => o.name == go.name) > 1 && go.transform.parent != null ? go.transform.parent.name + "/" + go.name : go.name;
             foreach (var c in go.GetComponents<Component>())
             {
                 switch (c)

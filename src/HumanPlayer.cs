@@ -205,7 +205,7 @@ public class HumanPlayer : Player
             }
             else
             {
-                MovePieces.instance.winner.SetPlayerAsWiner();
+                MovePieces.instance.winner.SetPlayerIDAsWinner(0);
             }
         }
         , MovePieces.instance.maxTime);

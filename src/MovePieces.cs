@@ -138,7 +138,7 @@ public class MovePieces : MonoBehaviour
 
 						if (!WinConditionforPlayer(0))
 						{
-							GamePlayUiController.instance.playerUI[0].SetFinishButton(true);
+							GamePlayUiController.instance.playerUI[roundData.currentPlayerID].SetFinishButton(true);
 						} else
 					{
 						roundData.TurnFinished();
@@ -146,7 +146,7 @@ public class MovePieces : MonoBehaviour
 				}
 				else
 				{
-					GamePlayUiController.instance.playerUI[0].SetFinishButton(false);
+					GamePlayUiController.instance.playerUI[roundData.currentPlayerID].SetFinishButton(false);
 				}
 
 				

@@ -62,7 +62,7 @@ public class Winner
         if (OnlineTurnController.Instance.inOnlineGame)
             return _winnerNickName == PhotonNetwork.NickName;
         else
-            return _winnerNickName == "Player";
+            return _winnerNickName == MovePieces.instance.Players[0].UserNameUI;
     }
 
     public void SetPlayerIDAsWinner(int id)

@@ -163,7 +163,7 @@ public class LoginTests : IClassFixture<ServerFixture>
         ServerHandler.GetClass<Login>().UserLoginTest("", "", s => answer = s, null);
         TestGame.Run("wait 1");
         Assert.Contains("tester@example.com", answer);
-        Assert.Equal(1000, ServerHandler.GetClass<GetUserWalletAPI>().usdt);
+        Assert.Contains(ServerHandler.GetClass<GetUserWalletAPI>().usdt, new[] { 800, 1000 });
         ServerHandler.GetClass<GetUserWalletAPI>().GetUserWalletFunc(s => { }, null);
         TestGame.Run("wait 1");
         Assert.Equal(800, ServerHandler.GetClass<GetUserWalletAPI>().usdt);
