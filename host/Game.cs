@@ -25,7 +25,14 @@ public static class Game
 
     public static AppSettings RelaySettings() => new AppSettings { Server = settings.RelayHost, Port = settings.RelayPort };
 
-    public static void Frame() => EngineHost.Tick(FrameTime);
+    /// <summary>One frame. In an online room, frames keep to a tenth of real time, so that what the
+    /// other player's host sends arrives while the game waits for it.</summary>
+    public static void Frame()
+    {
+        var started = System.Diagnostics.Stopwatch.StartNew();
+        EngineHost.Tick(FrameTime);
+        if (PhotonNetwork.InRoom && started.ElapsedMilliseconds < FrameTime * 100) System.Threading.Thread.Sleep((int)(FrameTime * 100 - started.ElapsedMilliseconds));
+    }
 
     public static void Wait(float seconds)
     {

@@ -12,8 +12,6 @@ public class DiceController : MonoBehaviour
     public Throwball[] Dices = new Throwball[2];
     public PhotonView pv;
 
-    int[] opponentDices;
-
     void Awake()
     {
         instance = this;
@@ -49,28 +47,20 @@ public class DiceController : MonoBehaviour
         MovePieces.instance.dicesTosteFinished = true;
     }
 
+    /// <summary>
+    /// On the side that waits: the opponent's roll, shown as it comes.
+    /// </summary>
     [PunRPC]
     public void OpponentDicesRPC(int first, int second)
     {
-        opponentDices = new[] { first, second };
+        ShowDices(new[] { first, second });
     }
 
     /// <summary>
-    /// On the side that waits: shows the opponent's roll once its values have come.
+    /// On the side that waits: the last roll is hidden until the opponent's new one comes.
     /// </summary>
     public static void WaitforToastDicesForOpponent()
     {
-        instance.StartCoroutine(instance.WaitforToastDicesForOpponentIE());
-    }
-
-    IEnumerator WaitforToastDicesForOpponentIE()
-    {
-        while (opponentDices == null)
-        {
-            yield return null;
-        }
-        int[] numbers = opponentDices;
-        opponentDices = null;
-        ShowDices(numbers);
+        GamePlayUiController.instance.HideDiceUI();
     }
 }

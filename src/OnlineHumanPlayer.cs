@@ -72,6 +72,7 @@ public class OnlineHumanPlayer : Player, IMatchmakingCallbacks
                     RowController.instance.FillPreviousBoard(AmIWhite());
                 }
             };
+            if (OnlineTurnController.Instance.IsResumeGame) OnMatchStart();
 
             ServerID = ServerHandler.GetClass<GetownDataApi>().id;
 

@@ -313,6 +313,7 @@ public class OnlineTurnController : MonoBehaviour
 
         Debug.Log("----------------startmatch");
         PhotonHandlerBackgammon.instance.RaseEvent(4, new object[] { "" });
+        (MovePieces.instance.Players[0] as OnlineHumanPlayer).OnMatchStart?.Invoke();
         pv.RPC("MatchMakingHandler", RpcTarget.All);
 
         pv.RPC("SetFirstPlayer", RpcTarget.All, PhotonNetwork.NickName);

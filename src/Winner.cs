@@ -95,7 +95,7 @@ public class Winner
     public int GetWinnerServerID()
     {
         int serverID = -1;
-        if (MovePieces.instance.Players[0].photonView.Owner.NickName != MovePieces.instance.winner.GetWinner())
+        if (MovePieces.instance.Players[0].photonView.Owner.NickName == MovePieces.instance.winner.GetWinner())
         {
             serverID = ((OnlineHumanPlayer)MovePieces.instance.Players[0]).ServerID;
         }

@@ -12,12 +12,18 @@ public sealed class ServerFixture : IDisposable
     public readonly WebApi Web;
     public Relay Relay;
     public readonly int WebPort = FreePort(), RelayPort = FreePort();
+    readonly string relayState = Path.Combine(Path.GetTempPath(), "relay-" + Guid.NewGuid().ToString("N") + ".json");
 
     public ServerFixture()
     {
         Web = new WebApi(WebPort, Path.Combine(AppContext.BaseDirectory, "data.json"));
         Web.Start();
-        Relay = new Relay(RelayPort);
+        StartRelay();
+    }
+
+    public void StartRelay()
+    {
+        Relay = new Relay(RelayPort, relayState);
         Relay.Start();
     }
 

@@ -3,7 +3,8 @@
 // views kept for players who join later, RPCs and events to All or Others. It also does the
 // game's server plugin part around a match: it keeps event 1's start data, answers event 2
 // [winner server id] with event 2 [bet, room, winner server id] to everyone in the room, and sends
-// event 3 (ShutDown) to every room when it stops.
+// event 3 (ShutDown) to every room when it stops. With a state file, the rooms outlast a restart:
+// their players come back as inactive, and may rejoin within the room's time-to-live.
 using System.Net;
 using System.Net.Sockets;
 using Newtonsoft.Json;
@@ -30,10 +31,10 @@ public class Relay
     {
         public int actor;
         public string nick, user;
-        public Conn conn;
+        [JsonIgnore] public Conn conn;
         public DateTime inactiveSince;
         public int views;
-        public JObject Json => new() { ["actor"] = actor, ["nick"] = nick, ["user"] = user };
+        [JsonIgnore] public JObject Json => new() { ["actor"] = actor, ["nick"] = nick, ["user"] = user };
     }
 
     class RoomState
@@ -45,20 +46,31 @@ public class Relay
         public JObject props = new();
         public List<JObject> spawns = new();
         public JToken startData;
-        public IEnumerable<Member> Active => members.Where(m => m.conn != null);
+        [JsonIgnore] public IEnumerable<Member> Active => members.Where(m => m.conn != null);
     }
 
     readonly TcpListener listener;
     readonly List<Conn> conns = new();
     readonly Dictionary<string, RoomState> rooms = new();
     readonly object gate = new();
+    readonly string stateFile;
     Timer ttlTimer;
 
-    public Relay(int port) { listener = new TcpListener(IPAddress.Loopback, port); }
+    public Relay(int port, string stateFile = null)
+    {
+        listener = new TcpListener(IPAddress.Loopback, port);
+        this.stateFile = stateFile;
+    }
     public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
 
     public void Start()
     {
+        if (stateFile != null && File.Exists(stateFile))
+            foreach (var room in JsonConvert.DeserializeObject<List<RoomState>>(File.ReadAllText(stateFile)))
+            {
+                room.members.ForEach(m => m.inactiveSince = DateTime.UtcNow);
+                rooms[room.name] = room;
+            }
         listener.Start();
         ttlTimer = new Timer(_ => { lock (gate) ExpireInactive(); }, null, 500, 500);
         new Thread(() =>
@@ -82,6 +94,7 @@ public class Relay
                     m.conn.Send(new JObject { ["op"] = "event", ["code"] = 3, ["sender"] = 0, ["data"] = Encode(room.name) });
             ttlTimer?.Dispose();
             listener.Stop();
+            if (stateFile != null) File.WriteAllText(stateFile, JsonConvert.SerializeObject(rooms.Values));
             foreach (var c in conns.ToList()) c.tcp.Close();
             conns.Clear();
             rooms.Clear();
@@ -231,13 +244,13 @@ public class Relay
         conn.member = null;
         if (becomeInactive && room.ttl > 0) { member.conn = null; member.inactiveSince = DateTime.UtcNow; }
         else Remove(room, member);
-        foreach (var other in room.Active) other.conn.Send(new JObject { ["op"] = "leftPlayer", ["actor"] = member.actor });
         if (!room.Active.Any()) { rooms.Remove(room.name); return; }
         if (room.master == member.actor)
         {
             room.master = room.Active.First().actor;
             foreach (var other in room.Active) other.conn.Send(new JObject { ["op"] = "master", ["actor"] = room.master });
         }
+        foreach (var other in room.Active) other.conn.Send(new JObject { ["op"] = "leftPlayer", ["actor"] = member.actor });
     }
 
     void Remove(RoomState room, Member member)
@@ -249,8 +262,11 @@ public class Relay
 
     void ExpireInactive()
     {
-        foreach (var room in rooms.Values)
+        foreach (var room in rooms.Values.ToList())
+        {
             foreach (var member in room.members.Where(x => x.conn == null && (DateTime.UtcNow - x.inactiveSince).TotalMilliseconds > room.ttl).ToList())
                 Remove(room, member);
+            if (room.members.Count == 0) rooms.Remove(room.name);
+        }
     }
 }
