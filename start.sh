@@ -6,11 +6,15 @@
 set -euo pipefail
 here=$(cd "$(dirname "$0")" && pwd)
 cd "$here"
+exec 9>.start.lock
+flock 9  # two hosts started at once build and start the server one after the other
 dotnet build host/Host.csproj -c Release -v q -nologo >/dev/null
 dotnet build stubs/Server/Server.csproj -c Release -v q -nologo >/dev/null
 if ! (exec 3<>/dev/tcp/127.0.0.1/8080) 2>/dev/null; then
-  nohup dotnet stubs/Server/bin/Release/net10.0/Server.dll --web-port 8080 --relay-port 5055 --state .relay-state.json >.server.log 2>&1 &
+  nohup dotnet stubs/Server/bin/Release/net10.0/Server.dll --web-port 8080 --relay-port 5055 --state .relay-state.json >.server.log 2>&1 9>&- &
   echo $! >.server.pid
   for _ in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/8080) 2>/dev/null && break; sleep 0.1; done
 fi
+flock -u 9
+exec 9>&-
 exec dotnet host/bin/Release/net10.0/Host.dll "$@"

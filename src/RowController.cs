@@ -106,6 +106,9 @@ public class RowController : MonoBehaviour
         
         // get data from server 
         TableData.FillRowData(boardString);
+        // The board was stored from the side of the player who finished the last turn: when the
+        // turn is now this player's, that was the opponent, and its rows and players are mirrored.
+        bool mirrored = PhotonHandlerBackgammon.instance.GetRoomCustomProperty(PhotonHandlerBackgammon.RoomKeys.PlayerTurn) == PhotonNetwork.NickName;
         
         
         // Render Whole Board 
@@ -128,12 +131,13 @@ public class RowController : MonoBehaviour
             for (int j = 0; j < TableData.instance.boardPieceData.rowData[i].pieceData.Count; j++)
             {
                 TableData.PieceData pieceData =  TableData.instance.boardPieceData.rowData[i].pieceData[j]; 
-                int finalID = pieceData.pid;
+                int pid = mirrored ? 1 - pieceData.pid : pieceData.pid;
+                int finalID = pid;
                 if (makeForWhite == false)
                 {
-                    finalID = (pieceData.pid == 0 ? 1 : 0);
+                    finalID = (pid == 0 ? 1 : 0);
                 }
-                RowList[i].CreatePiece(pieceData.ID, pieceData.pid, finalID );
+                RowList[mirrored ? 23 - i : i].CreatePiece(pieceData.ID, pid, finalID );
             }
                 
         }

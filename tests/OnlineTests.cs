@@ -168,14 +168,15 @@ public class OnlineTests : IClassFixture<ServerFixture>
         {
             Search(a, b);
             PlayTurn(a);
-            string before = Board(a.Run("show")).Split("turn:")[0];
             b.Run("wait 2");
+            PlayTurn(b);
+            string before = Board(a.Run("wait 3", "show")).Split("turn:")[0];
             a.Quit();
             using var again = new HostProcess(server, a.Prefs);
             string shown = again.Run("wait 9", "show");
             Assert.Equal(2, EngineHostScene(shown));
             Assert.Equal(before, Board(shown).Split("turn:")[0]);
-            Assert.Contains("button playerUI0/RollButon", b.Run("wait 2", "show"));
+            Assert.Contains("button playerUI0/RollButon", again.Run("wait 3", "show"));
         }
     }
 
