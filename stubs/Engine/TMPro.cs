@@ -10,7 +10,6 @@ namespace TMPro
     }
 
     public class TextMeshProUGUI : TMP_Text { }
-    public class TextMeshPro : TMP_Text { }
 
     public abstract class TMP_InputValidator : ScriptableObject
     {

@@ -91,7 +91,7 @@ public class Relay
         {
             foreach (var room in rooms.Values)
                 foreach (var m in room.Active)
-                    m.conn.Send(new JObject { ["op"] = "event", ["code"] = 3, ["sender"] = 0, ["data"] = Encode(room.name) });
+                    m.conn.Send(new JObject { ["op"] = "event", ["code"] = 3, ["data"] = Encode(room.name) });
             ttlTimer?.Dispose();
             listener.Stop();
             if (stateFile != null) File.WriteAllText(stateFile, JsonConvert.SerializeObject(rooms.Values));
@@ -182,8 +182,7 @@ public class Relay
             case "rpc":
                 if (room == null) break;
                 var rpc = new JObject { ["op"] = "rpc", ["view"] = m["view"], ["method"] = m["method"], ["args"] = m["args"] };
-                if (m.Value<string>("to") == "master") room.Active.FirstOrDefault(x => x.actor == room.master)?.conn.Send(rpc);
-                else Send(room, conn, false, rpc);
+                Send(room, conn, false, rpc);
                 break;
             case "event":
                 if (room == null) break;
@@ -194,13 +193,10 @@ public class Relay
                     var start = room.startData?["a"] as JArray;
                     string bet = start?[0]?["s"]?.ToString() ?? "0";
                     var winner = ((JArray)m["data"]["a"])[0]["s"].ToString();
-                    Send(room, conn, true, new JObject { ["op"] = "event", ["code"] = 2, ["sender"] = 0, ["data"] = Encode(bet, room.name, winner) });
+                    Send(room, conn, true, new JObject { ["op"] = "event", ["code"] = 2, ["data"] = Encode(bet, room.name, winner) });
                     break;
                 }
-                var e = new JObject { ["op"] = "event", ["code"] = code, ["data"] = m["data"], ["sender"] = conn.member.actor };
-                int to = m.Value<int>("to");
-                if (to == 2) room.Active.FirstOrDefault(x => x.actor == room.master)?.conn.Send(e);
-                else Send(room, conn, to == 1, e);
+                Send(room, conn, m.Value<int>("to") == 1, new JObject { ["op"] = "event", ["code"] = code, ["data"] = m["data"] });
                 break;
         }
     }

@@ -94,9 +94,8 @@ namespace Photon.Pun
         internal static void SendRpc(PhotonView view, string method, RpcTarget target, object[] args)
         {
             if (!InRoom) return;
-            bool all = target == RpcTarget.All || target == RpcTarget.AllBuffered;
-            if (all) client.Invoke(view, method, args);
-            client.Send("rpc", new Dictionary<string, object> { ["view"] = view.ViewID, ["method"] = method, ["args"] = Wire.Encode(args), ["to"] = target == RpcTarget.MasterClient ? "master" : "others" });
+            if (target == RpcTarget.All) client.Invoke(view, method, args);
+            client.Send("rpc", new Dictionary<string, object> { ["view"] = view.ViewID, ["method"] = method, ["args"] = Wire.Encode(args) });
         }
     }
 }

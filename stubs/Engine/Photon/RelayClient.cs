@@ -165,7 +165,6 @@ namespace Photon.Pun
                     awaiting--;
                     connected = true;
                     local = Learn(m["player"]);
-                    PhotonNetwork.Callback<IConnectionCallbacks>(c => c.OnConnected());
                     PhotonNetwork.Callback<IConnectionCallbacks>(c => c.OnConnectedToMaster());
                     break;
                 case "stats": countOfPlayers = m.Value<int>("count"); break;
@@ -229,7 +228,7 @@ namespace Photon.Pun
                     if (view != null) Invoke(view, m.Value<string>("method"), (object[])Wire.Decode(m["args"]));
                     break;
                 case "event":
-                    var data = new EventData { Code = (byte)m.Value<int>("code"), CustomData = Wire.Decode(m["data"]), Sender = m.Value<int>("sender") };
+                    var data = new EventData { Code = (byte)m.Value<int>("code"), CustomData = Wire.Decode(m["data"]) };
                     PhotonNetwork.Callback<IOnEventCallback>(c => c.OnEvent(data));
                     break;
                 case "left":

@@ -11,7 +11,6 @@ namespace ExitGames.Client.Photon
     {
         public byte Code;
         public object CustomData;
-        public int Sender;
     }
 
     public struct SendOptions
@@ -31,7 +30,6 @@ namespace Photon.Realtime
         public string NickName { get; internal set; }
         public string UserId { get; internal set; }
         public bool IsMasterClient => Photon.Pun.PhotonNetwork.CurrentRoom?.MasterClientId == ActorNumber;
-        public bool IsLocal => Photon.Pun.PhotonNetwork.LocalPlayer == this;
         public override string ToString() => "#" + ActorNumber + " '" + NickName + "'";
     }
 
@@ -43,7 +41,6 @@ namespace Photon.Realtime
         public int MasterClientId { get; internal set; }
         public int PlayerCount => players.Count;
         public int MaxPlayers { get; internal set; }
-        public Dictionary<int, Player> Players => players;
         public Hashtable CustomProperties { get; } = new Hashtable();
         public bool IsVisible
         {
@@ -63,30 +60,17 @@ namespace Photon.Realtime
     {
         public int MaxPlayers;
         public int PlayerTtl;
-        public int EmptyRoomTtl;
-        public bool IsVisible = true;
-        public bool IsOpen = true;
     }
 
     public class TypedLobby { }
-    public class TypedLobbyInfo : TypedLobby
-    {
-        public int PlayerCount;
-        public int RoomCount;
-    }
-    public class RoomInfo { public string Name; }
-    public class FriendInfo { }
+    public class TypedLobbyInfo : TypedLobby { }
 
     /// <summary>Where the client connects: the relay's host and port.</summary>
     [Serializable]
     public class AppSettings
     {
-        public string AppIdRealtime = "";
-        public string AppVersion = "";
         public string Server = "127.0.0.1";
         public int Port = 5055;
-        public bool UseNameServer;
-        public string FixedRegion = "";
     }
 
     public class AuthenticationValues
@@ -98,7 +82,7 @@ namespace Photon.Realtime
 
     public enum DisconnectCause { None, ExceptionOnConnect, Exception, ServerTimeout, ClientTimeout, DisconnectByServerLogic, DisconnectByClientLogic }
 
-    public enum ReceiverGroup : byte { Others = 0, All = 1, MasterClient = 2 }
+    public enum ReceiverGroup : byte { Others = 0, All = 1 }
 
     public class RaiseEventOptions
     {
@@ -108,7 +92,6 @@ namespace Photon.Realtime
 
     public interface IConnectionCallbacks
     {
-        void OnConnected();
         void OnConnectedToMaster();
         void OnDisconnected(DisconnectCause cause);
     }
@@ -116,7 +99,6 @@ namespace Photon.Realtime
     public interface IMatchmakingCallbacks
     {
         void OnCreatedRoom();
-        void OnCreateRoomFailed(short returnCode, string message);
         void OnJoinedRoom();
         void OnJoinRoomFailed(short returnCode, string message);
         void OnJoinRandomFailed(short returnCode, string message);
@@ -135,9 +117,6 @@ namespace Photon.Realtime
     public interface ILobbyCallbacks
     {
         void OnJoinedLobby();
-        void OnLeftLobby();
-        void OnRoomListUpdate(List<RoomInfo> roomList);
-        void OnLobbyStatisticsUpdate(List<TypedLobbyInfo> lobbyStatistics);
     }
 
     public interface IOnEventCallback
@@ -152,20 +131,14 @@ namespace Photon.Pun
     using Photon.Realtime;
     using UnityEngine;
 
-    public enum RpcTarget { All, Others, MasterClient, AllBuffered, OthersBuffered }
+    public enum RpcTarget { All, Others }
 
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class PunRPC : Attribute { }
 
-    public class PhotonStream
-    {
-        public bool IsWriting;
-    }
+    public class PhotonStream { }
 
-    public struct PhotonMessageInfo
-    {
-        public Player Sender;
-    }
+    public struct PhotonMessageInfo { }
 
     public interface IPunObservable
     {
@@ -183,11 +156,9 @@ namespace Photon.Pun
     {
         public virtual void OnEnable() => PhotonNetwork.AddCallbackTarget(this);
         public virtual void OnDisable() => PhotonNetwork.RemoveCallbackTarget(this);
-        public virtual void OnConnected() { }
         public virtual void OnConnectedToMaster() { }
         public virtual void OnDisconnected(DisconnectCause cause) { }
         public virtual void OnCreatedRoom() { }
-        public virtual void OnCreateRoomFailed(short returnCode, string message) { }
         public virtual void OnJoinedRoom() { }
         public virtual void OnJoinRoomFailed(short returnCode, string message) { }
         public virtual void OnJoinRandomFailed(short returnCode, string message) { }
@@ -198,8 +169,5 @@ namespace Photon.Pun
         public virtual void OnPlayerPropertiesUpdate(Player targetPlayer, Hashtable changedProps) { }
         public virtual void OnMasterClientSwitched(Player newMasterClient) { }
         public virtual void OnJoinedLobby() { }
-        public virtual void OnLeftLobby() { }
-        public virtual void OnRoomListUpdate(List<RoomInfo> roomList) { }
-        public virtual void OnLobbyStatisticsUpdate(List<TypedLobbyInfo> lobbyStatistics) { }
     }
 }

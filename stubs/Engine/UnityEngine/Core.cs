@@ -12,8 +12,6 @@ namespace UnityEngine
     {
         public static float deltaTime { get; internal set; }
         public static float time { get; internal set; }
-        public static float unscaledDeltaTime => deltaTime;
-        public static float timeScale = 1;
     }
 
     public static class Debug
@@ -28,7 +26,6 @@ namespace UnityEngine
         public static void LogWarning(object message) => Write("warning", message);
         public static void LogError(object message) => Write("error", message);
         public static void LogError(object message, Object context) => Write("error", message);
-        public static void LogException(Exception e) => Write("error", e);
         public static void Break() { }
     }
 
@@ -37,16 +34,13 @@ namespace UnityEngine
         public static System.Random generator = new System.Random();
         public static int Range(int minInclusive, int maxExclusive) => maxExclusive <= minInclusive ? minInclusive : generator.Next(minInclusive, maxExclusive);
         public static float Range(float min, float max) => min + (float)generator.NextDouble() * (max - min);
-        public static float value => (float)generator.NextDouble();
     }
 
     public static class Application
     {
         public static string version = "1.0";
         public static string absoluteURL = "";
-        public static bool isPlaying => true;
         public static void OpenURL(string url) => Console.WriteLine("open " + url);
-        public static void Quit() { }
     }
 
     public static class PlayerPrefs

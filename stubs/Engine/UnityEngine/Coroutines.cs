@@ -20,8 +20,6 @@ namespace UnityEngine
         public WaitForSecondsRealtime(float time) : base(time) { }
     }
 
-    public class WaitForEndOfFrame : YieldInstruction { }
-
     public class AsyncOperation : YieldInstruction
     {
         public virtual bool isDone => true;

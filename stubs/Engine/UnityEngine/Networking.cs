@@ -15,7 +15,6 @@ namespace UnityEngine
     {
         internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
         public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value));
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
     }
 }
 
@@ -31,7 +30,6 @@ namespace UnityEngine.Networking
     {
         internal byte[] data = new byte[0];
         public string text => Encoding.UTF8.GetString(data);
-        public byte[] bytes => data;
     }
     public class DownloadHandlerBuffer : DownloadHandler { }
 
@@ -52,11 +50,10 @@ namespace UnityEngine.Networking
         public string method;
         public UploadHandler uploadHandler;
         public DownloadHandler downloadHandler;
-        public long responseCode { get; private set; }
+        long responseCode;
         public string error { get; private set; }
         public bool isNetworkError { get; private set; }
         public bool isHttpError => responseCode >= 400;
-        public bool isDone { get; private set; }
 
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
         public UnityWebRequest() { }
@@ -107,7 +104,6 @@ namespace UnityEngine.Networking
                 error = "Cannot connect to destination host";
                 Debug.Log("request failed: " + e.Message);
             }
-            isDone = true;
         }
 
         /// <summary>Blocks until the requests in flight are answered (or time out).</summary>

@@ -98,17 +98,6 @@ namespace UnityEngine
             foreach (var c in components) if (c is T t && !c.destroyed) return t;
             return default;
         }
-        public T GetComponentInChildren<T>()
-        {
-            var own = GetComponent<T>();
-            if (own != null) return own;
-            foreach (var child in transform.children)
-            {
-                var found = child.gameObject.GetComponentInChildren<T>();
-                if (found != null) return found;
-            }
-            return default;
-        }
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
@@ -133,8 +122,6 @@ namespace UnityEngine
         public Transform transform => owner.transform;
         public override string name { get => owner?.name; set { if (owner != null) owner.name = value; } }
         public T GetComponent<T>() => owner.GetComponent<T>();
-        public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>();
-        public string tag { get; set; } = "Untagged";
     }
 
     public class Behaviour : Component
@@ -160,8 +147,6 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) => Coroutines.Stop(routine);
         public void Invoke(string methodName, float time) => EngineHost.AddInvoke(this, methodName, time, -1);
         public void InvokeRepeating(string methodName, float time, float repeatRate) => EngineHost.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => EngineHost.CancelInvokes(this);
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object

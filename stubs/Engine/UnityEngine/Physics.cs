@@ -26,9 +26,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
-        public Transform transform => collider?.transform;
     }
 
     public class Camera : Behaviour
@@ -73,7 +70,7 @@ namespace UnityEngine
                     if (Slab(ray, c - Abs(half), c + Abs(half), out float d) && d <= best)
                     {
                         best = d;
-                        hit = new RaycastHit { collider = box, distance = d, point = ray.origin + ray.direction * d };
+                        hit = new RaycastHit { collider = box };
                     }
                 }
             }

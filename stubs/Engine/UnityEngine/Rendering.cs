@@ -9,10 +9,6 @@ namespace UnityEngine
     {
         public Texture(string name) { this.name = name; }
     }
-    public class Texture2D : Texture
-    {
-        public Texture2D(string name) : base(name) { }
-    }
 
     public class Sprite : Object
     {
@@ -35,7 +31,6 @@ namespace UnityEngine
     {
         public Material sharedMaterial;
         bool copied;
-        public bool enabled = true;
         public Material material
         {
             get
@@ -56,6 +51,5 @@ namespace UnityEngine
         {
             if (isActiveAndEnabled && clip != null) Console.WriteLine("sound " + clip.name);
         }
-        public void Play() => PlayOneShot(clip);
     }
 }

@@ -29,9 +29,6 @@ namespace UnityEngine
             set => localPosition = parentValue == null ? value : parentValue.InverseTransformPoint(value);
         }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 forward => rotation * Vector3.forward;
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
         public Vector3 InverseTransformPoint(Vector3 p)
@@ -60,12 +57,6 @@ namespace UnityEngine
             parentValue?.children.Remove(this);
             parentValue = newParent;
             newParent?.children.Add(this);
-        }
-
-        public Transform Find(string childName)
-        {
-            foreach (var c in children) if (c.gameObject.name == childName) return c;
-            return null;
         }
     }
 }

@@ -30,18 +30,12 @@ namespace UnityEngine.EventSystems
         void OnPointerDown(PointerEventData eventData);
     }
     public class BaseEventData { }
-    public class PointerEventData : BaseEventData
-    {
-        public Vector2 position;
-    }
+    public class PointerEventData : BaseEventData { }
 }
 
 namespace UnityEngine.UI
 {
-    public class Graphic : MonoBehaviour
-    {
-        public Color color = Color.white;
-    }
+    public class Graphic : MonoBehaviour { }
 
     public class Image : Graphic
     {
