@@ -32,9 +32,13 @@ public static class Board
         return sb.ToString();
     }
 
+    /// <summary>The player who holds the mouse: online the local one, offline the one whose turn it is.</summary>
+    static int MouseSide() =>
+        MovePieces.instance.Players[0] is OnlineHumanPlayer ? 0 : Mathf.Clamp(MovePieces.instance.roundData.currentPlayerID, 0, 1);
+
     static GameObject Selected()
     {
-        var player = MovePieces.instance.Players[0] is OnlineHumanPlayer ? MovePieces.instance.Players[0] : MovePieces.instance.Players[Mathf.Clamp(MovePieces.instance.roundData.currentPlayerID, 0, 1)];
+        var player = MovePieces.instance.Players[MouseSide()];
         return player is HumanPlayer human ? human.selectedPiece : (player as OnlineHumanPlayer)?.selectedPiece;
     }
 
@@ -44,7 +48,7 @@ public static class Board
     {
         if (!InMatch) return "no board";
         var rows = RowController.instance;
-        int player = MovePieces.instance.Players[0] is OnlineHumanPlayer ? 0 : Mathf.Clamp(MovePieces.instance.roundData.currentPlayerID, 0, 1);
+        int player = MouseSide();
         var source = from == "bar" ? rows.FinePos[player] : rows.RowList[int.Parse(from)];
         var top = source.GetAllChild().LastOrDefault();
         if (top == null) return "no piece on " + from;

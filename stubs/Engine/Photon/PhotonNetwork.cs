@@ -71,7 +71,6 @@ namespace Photon.Pun
         static bool Op(string op, Dictionary<string, object> data)
         {
             if (!IsConnected) return false;
-            client.busy = true;
             client.Send(op, data);
             return true;
         }

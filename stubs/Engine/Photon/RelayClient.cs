@@ -71,7 +71,8 @@ namespace Photon.Pun
         long lastPing = -1000;
         int viewCounter;
         int awaiting = 1;
-        internal bool connected, busy;
+        internal bool connected;
+        internal bool busy => awaiting > 0;
         internal Room room;
         internal Photon.Realtime.Player local;
         internal int countOfPlayers, ping;
@@ -171,7 +172,6 @@ namespace Photon.Pun
                 case "pong": ping = (int)(clock.ElapsedMilliseconds - m.Value<long>("t")); break;
                 case "joined":
                     awaiting--;
-                    busy = false;
                     var r = m["room"];
                     room = new Room { Name = r.Value<string>("name"), MasterClientId = r.Value<int>("master"), MaxPlayers = r.Value<int>("max") };
                     foreach (var p in r["players"]) { var player = Learn(p); room.players[player.ActorNumber] = player; }
@@ -184,12 +184,10 @@ namespace Photon.Pun
                     break;
                 case "joinFailed":
                     awaiting--;
-                    busy = false;
                     PhotonNetwork.Callback<IMatchmakingCallbacks>(c => c.OnJoinRoomFailed(32758, m.Value<string>("message")));
                     break;
                 case "randomFailed":
                     awaiting--;
-                    busy = false;
                     PhotonNetwork.Callback<IMatchmakingCallbacks>(c => c.OnJoinRandomFailed(32760, "No match found"));
                     break;
                 case "entered":
@@ -233,7 +231,6 @@ namespace Photon.Pun
                     break;
                 case "left":
                     awaiting--;
-                    busy = false;
                     room = null;
                     foreach (var v in Views().Where(v => v.ownerActor != 0).ToList()) UnityEngine.Object.DestroyImmediate(v.gameObject);
                     PhotonNetwork.Callback<IMatchmakingCallbacks>(c => c.OnLeftRoom());
