@@ -25,7 +25,7 @@ public class OnlineTests : IClassFixture<ServerFixture>
 
     static string Board(string shown) => shown.Substring(shown.IndexOf("board:"));
 
-    /// <summary>Rolls, plays every die (from row 12, or 7 for a 1) and finishes the turn.</summary>
+    /// <summary>Rolls, plays every die (from row 12, or 5 for a 1, which has pieces for a double) and finishes the turn.</summary>
     static void PlayTurn(HostProcess host)
     {
         PlayDice(host, host.Run("click RollButon", "wait 4", "show").Split("dice: ")[1].Split('\n')[0]);
@@ -36,7 +36,7 @@ public class OnlineTests : IClassFixture<ServerFixture>
     {
         var numbers = dice.Split(' ').Select(int.Parse).ToList();
         if (numbers.Count == 2 && numbers[0] == numbers[1]) numbers.AddRange(numbers);
-        foreach (int d in numbers) host.Run(d == 1 ? "drag 7 6" : "drag 12 " + (12 - d), "wait 3");
+        foreach (int d in numbers) host.Run(d == 1 ? "drag 5 4" : "drag 12 " + (12 - d), "wait 3");
     }
 
     [Fact]
@@ -86,7 +86,7 @@ public class OnlineTests : IClassFixture<ServerFixture>
             Assert.Equal(dice, sb.Split("dice: ")[1].Split('\n')[0]);
             Assert.Contains("timer playerUI1:", sb);
             int first = int.Parse(dice.Split(' ')[0]);
-            string from = first == 1 ? "7" : "12", mirrored = first == 1 ? "16" : "11";
+            string from = first == 1 ? "5" : "12", mirrored = first == 1 ? "18" : "11";
             a.Run("drag " + from + " " + (int.Parse(from) - first), "wait 3");
             sb = b.Run("wait 1", "show");
             Assert.Matches("row " + mirrored + ": [24] of player 1", sb);
