@@ -11,7 +11,7 @@ flock 9  # two hosts started at once build and start the server one after the ot
 dotnet build host/Host.csproj -c Release -v q -nologo >/dev/null
 dotnet build stubs/Server/Server.csproj -c Release -v q -nologo >/dev/null
 if ! (exec 3<>/dev/tcp/127.0.0.1/8080) 2>/dev/null; then
-  nohup dotnet stubs/Server/bin/Release/net10.0/Server.dll --web-port 8080 --relay-port 5055 --state .relay-state.json >.server.log 2>&1 9>&- &
+  nohup dotnet stubs/Server/bin/Release/net10.0/Server.dll --web-port 8080 --relay-port 5055 --state .relay-state.json --accounts .accounts-state.json >.server.log 2>&1 9>&- &
   echo $! >.server.pid
   for _ in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/8080) 2>/dev/null && break; sleep 0.1; done
 fi

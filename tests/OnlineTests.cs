@@ -156,6 +156,7 @@ public class OnlineTests : IClassFixture<ServerFixture>
             sa = a.Run("click reconnectButton", "wait 3", "show");
             Assert.DoesNotContain("disconnectedCountdown", sa);
             Assert.Contains("row 12: 5 of player 0", sa);
+            Assert.Contains("playerUI1/userName: alice", sa);
             Assert.Contains("WinnerTitle: tester Wins", b.Run("wait 31", "show"));
         }
     }

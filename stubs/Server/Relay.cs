@@ -225,7 +225,8 @@ public class Relay
         conn.Send(new JObject
         {
             ["op"] = "joined", ["created"] = created, ["player"] = member.Json, ["views"] = member.views,
-            ["room"] = new JObject { ["name"] = room.name, ["master"] = room.master, ["max"] = room.max, ["players"] = new JArray(room.Active.Select(x => x.Json)), ["props"] = room.props },
+            ["room"] = new JObject { ["name"] = room.name, ["master"] = room.master, ["max"] = room.max, ["players"] = new JArray(room.Active.Select(x => x.Json)), ["props"] = room.props,
+                ["inactive"] = new JArray(room.members.Where(x => x.conn == null).Select(x => x.Json)) },
             ["spawns"] = new JArray(room.spawns)
         });
         Send(room, conn, false, new JObject { ["op"] = "entered", ["player"] = member.Json });

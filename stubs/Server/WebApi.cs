@@ -1,5 +1,5 @@
 // Stand-in for the game's web API backend: accounts, tokens, wallets, products and payments,
-// held in memory from data.json. JSON in and out; a request with a token it does not know gets
+// held in memory from data.json (with a state file, the accounts outlast a restart). JSON in and out; a request with a token it does not know gets
 // a 401 with a plain-text body. Payments are a billing service: a charge gives a payment page
 // address and credits nothing.
 using System.Net;
@@ -28,13 +28,15 @@ public class WebApi
     readonly HttpListener listener = new();
     readonly List<Account> accounts;
     readonly List<Product> products;
-    readonly string prefix;
+    readonly string prefix, stateFile;
     int nextId = 1000;
 
-    public WebApi(int port, string dataFile)
+    public WebApi(int port, string dataFile, string stateFile = null)
     {
         var data = JObject.Parse(File.ReadAllText(dataFile));
-        accounts = data["accounts"].ToObject<List<Account>>();
+        this.stateFile = stateFile;
+        accounts = (stateFile != null && File.Exists(stateFile) ? JArray.Parse(File.ReadAllText(stateFile)) : data["accounts"]).ToObject<List<Account>>();
+        nextId = Math.Max(nextId, accounts.Max(a => a.id));
         products = data["products"].ToObject<List<Product>>();
         prefix = $"http://127.0.0.1:{port}/";
         listener.Prefixes.Add(prefix);
@@ -58,7 +60,11 @@ public class WebApi
         });
     }
 
-    public void Stop() => listener.Close();
+    public void Stop()
+    {
+        listener.Close();
+        if (stateFile != null) lock (accounts) File.WriteAllText(stateFile, JsonConvert.SerializeObject(accounts));
+    }
 
     void Serve(HttpListenerContext context)
     {

@@ -175,6 +175,7 @@ namespace Photon.Pun
                     var r = m["room"];
                     room = new Room { Name = r.Value<string>("name"), MasterClientId = r.Value<int>("master"), MaxPlayers = r.Value<int>("max") };
                     foreach (var p in r["players"]) { var player = Learn(p); room.players[player.ActorNumber] = player; }
+                    foreach (var p in r["inactive"]) Learn(p);
                     foreach (var kv in Props((JObject)r["props"])) room.CustomProperties[kv.Key] = kv.Value;
                     local = Learn(m["player"]);
                     viewCounter = m.Value<int>("views");
