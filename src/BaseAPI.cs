@@ -51,6 +51,15 @@ public class BaseAPI : MonoBehaviour
     {
         string FnalUrl = ServerHandler.instance.Serveraddsress + uri;
         WWWForm form = new WWWForm();
+        if (data != null)
+        {
+            foreach (var item in data)
+            {
+                
+                Debug.Log("post add data: "+item.Key);
+                form.AddField(item.Key, item.Value);
+            }
+        }
 
         using (UnityWebRequest www = UnityWebRequest.Post(FnalUrl, form))
         {
@@ -61,16 +70,6 @@ public class BaseAPI : MonoBehaviour
                 www.SetRequestHeader("Authorization", "Bearer " +ServerHandler.instance.Token);
             }
 
-            
-            if (data != null)
-            {
-                foreach (var item in data)
-                {
-                    
-                    Debug.Log("post add data: "+item.Key);
-                    form.AddField(item.Key, item.Value);
-                }
-            }
             
             
 

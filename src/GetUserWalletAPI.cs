@@ -98,7 +98,7 @@ public class GetUserWalletAPI: BaseAPI
 
     public string GetUSDT()
     {
-        var USDT = myDeserializedClass.data.Find(r => r.type=="usdt");
+        var USDT = myDeserializedClass?.data.Find(r => r.type=="usdt");
         if (USDT == null)
         {
             return "0";
@@ -109,7 +109,7 @@ public class GetUserWalletAPI: BaseAPI
     
     public string GetTALDAVIO()
     {
-        var TALDAVIO = myDeserializedClass.data.Find(r => r.type=="taldavio");
+        var TALDAVIO = myDeserializedClass?.data.Find(r => r.type=="taldavio");
         if (TALDAVIO == null)
         {
             return "0";

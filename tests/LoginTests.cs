@@ -34,6 +34,16 @@ public class LoginTests : IClassFixture<ServerFixture>
     }
 
     [Fact]
+    public void PressHandlerFiresOnPointerDown()
+    {
+        TestGame.Start(TestGame.Settings(server));
+        int pressed = 0;
+        new GameObject("pressMe").AddComponent<PressHandler>().OnPress.AddListener(() => pressed++);
+        TestGame.Run("press pressMe");
+        Assert.Equal(1, pressed);
+    }
+
+    [Fact]
     public void LoginFetchesAccountAndLoadsMenu()
     {
         var settings = TestGame.Settings(server);
@@ -79,6 +89,8 @@ public class LoginTests : IClassFixture<ServerFixture>
         TestGame.Run("wait 6");
         Assert.Equal(1, EngineHost.sceneIndex);
         Assert.Equal("", PlayerPrefs.GetString("token"));
+        Assert.Contains("teterCoin: 0\n", Commands.Show());
+        Assert.Contains("MainMneuPanel/flag: [flag0]", Commands.Show());
     }
 
     [Fact]
@@ -171,14 +183,14 @@ public class LoginTests : IClassFixture<ServerFixture>
     }
 
     [Fact]
-    public void BuyingShortOfCoinsAnswersTheMissingCoins()
+    public void BuyingShortOfCoinsAnswersWhatTheWalletMustHold()
     {
         TestGame.LogIn(TestGame.Settings(server), "alice@example.com", "alice-pass");
         string error = null;
         ServerHandler.GetClass<BuyProductAPI>().BuyProduct("2005", null, s => error = s);
         TestGame.Run("wait 1");
         Assert.NotNull(error);
-        Assert.Equal(100, ServerHandler.GetClass<BuyProductAPI>().needcoin.wallet.usdt);
+        Assert.Equal(200, ServerHandler.GetClass<BuyProductAPI>().needcoin.wallet.usdt);
         Assert.Equal(0, ServerHandler.GetClass<BuyProductAPI>().needcoin.wallet.taldavio);
     }
 }

@@ -184,7 +184,12 @@ public class MenuTests : IClassFixture<ServerFixture>
         Assert.Contains("button chargeWalletButton (cannot be pressed)", Commands.Show());
         TestGame.Run("click ChargeWallet", "wait 1");
         string opened = Stdout.During(() => TestGame.Run("click chargeWalletButton"));
-        Assert.Matches("open http://.*amount=800&type=usdt", opened);
+        Assert.Matches("open http://.*amount=900&type=usdt", opened);
+
+        LogIn("bob@example.com", "bob-pass");
+        TestGame.Run("click Product2009/ButtonClick", "wait 1", "click Cancel", "click ChargeWallet", "wait 1");
+        opened = Stdout.During(() => TestGame.Run("click chargeWalletButton"));
+        Assert.Matches("open http://.*amount=400&type=taldavio", opened);
     }
 
     [Theory]

@@ -165,9 +165,8 @@ public class WebApi
         var product = products.FirstOrDefault(p => p.id.ToString() == productId);
         if (product == null) return Json(404, new { message = "no such product" });
         if (user.products.Contains(product.id)) return Json(409, new { message = "already owned" });
-        int missingUsdt = Math.Max(0, product.usdt_price - user.usdt), missingTaldavio = Math.Max(0, product.taldavio_price - user.taldavio);
-        if (missingUsdt > 0 || missingTaldavio > 0)
-            return Json(422, new { message = "not enough coins", wallet = new { usdt = missingUsdt, taldavio = missingTaldavio } });
+        if (user.usdt < product.usdt_price || user.taldavio < product.taldavio_price)
+            return Json(422, new { message = "not enough coins", wallet = new { usdt = product.usdt_price, taldavio = product.taldavio_price } });
         user.usdt -= product.usdt_price;
         user.taldavio -= product.taldavio_price;
         user.products.Add(product.id);

@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.Networking and WWWForm: real HTTP with HttpClient. A request's form is
-// read when it is sent; isNetworkError means no answer came, isHttpError a status of 400 or more.
+// Stand-in for UnityEngine.Networking and WWWForm: real HTTP with HttpClient. Post takes the form's
+// fields when it is called, as Unity does; isNetworkError means no answer came, isHttpError a
+// status of 400 or more.
 // The frame loop waits for requests in flight, so each answer arrives in the next frame.
 using System;
 using System.Collections.Generic;
@@ -15,6 +16,7 @@ namespace UnityEngine
     {
         internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
         public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value));
+        internal byte[] data => Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value ?? ""))));
     }
 }
 
@@ -44,7 +46,7 @@ namespace UnityEngine.Networking
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         static readonly List<Task> pending = new List<Task>();
         readonly Dictionary<string, string> headers = new Dictionary<string, string>();
-        WWWForm form;
+        bool isForm;
 
         public string url;
         public string method;
@@ -59,7 +61,7 @@ namespace UnityEngine.Networking
         public UnityWebRequest() { }
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerBuffer() };
-        public static UnityWebRequest Post(string uri, WWWForm form) => new UnityWebRequest(uri, "POST") { form = form, downloadHandler = new DownloadHandlerBuffer() };
+        public static UnityWebRequest Post(string uri, WWWForm form) => new UnityWebRequest(uri, "POST") { isForm = true, uploadHandler = new UploadHandlerRaw(form.data), downloadHandler = new DownloadHandlerBuffer() };
         public static UnityWebRequest Put(string uri, byte[] bodyData) => new UnityWebRequest(uri, "PUT") { uploadHandler = new UploadHandlerRaw(bodyData), downloadHandler = new DownloadHandlerBuffer() };
 
         public void SetRequestHeader(string name, string value) => headers[name] = value;
@@ -67,13 +69,11 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             var message = new HttpRequestMessage(new HttpMethod(method), url);
-            byte[] body = form != null
-                ? Encoding.UTF8.GetBytes(string.Join("&", form.fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value ?? ""))))
-                : uploadHandler?.data;
+            byte[] body = uploadHandler?.data;
             if (body != null)
             {
                 message.Content = new ByteArrayContent(body);
-                message.Content.Headers.ContentType = new MediaTypeHeaderValue(form != null ? "application/x-www-form-urlencoded" : "application/octet-stream");
+                message.Content.Headers.ContentType = new MediaTypeHeaderValue(isForm ? "application/x-www-form-urlencoded" : "application/octet-stream");
             }
             foreach (var h in headers)
             {
