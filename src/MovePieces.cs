@@ -171,7 +171,7 @@ public class MovePieces : MonoBehaviour
 		ListOfMovement.MovingData Lastdata = new ListOfMovement.MovingData();
 		Lastdata = ListOfMovementcontroller.Getmovement().GetLastMovingRecord(); 
 		
-		TargetData target = new TargetData { FinalRowID = Lastdata.initRowID, DiceNumberUsed = Lastdata.targetDataToMove.DiceNumberUsed, lightPieceKeeper = null, piece = Lastdata.targetDataToMove.piece, category = MovementCategory.UnDo, score = 0 };
+		TargetData target = new TargetData { FinalRowID = Lastdata.initRowID == -1 ? -5 : Lastdata.initRowID, DiceNumberUsed = Lastdata.targetDataToMove.DiceNumberUsed, lightPieceKeeper = null, piece = Lastdata.targetDataToMove.piece, category = MovementCategory.UnDo, score = 0 };
 		Piece piece = ListOfMovementcontroller.Getmovement().GetLastMovingRecord().targetDataToMove.piece;
 		if (OnlineTurnController.Instance.inOnlineGame)
         {

@@ -73,6 +73,21 @@ public class MatchTests
     }
 
     [Fact]
+    public void UndoOfAnEntryPutsThePieceBackOnItsBar()
+    {
+        Match.Start("StartLocal2Player", (12, 2, 0), (9, 1, 1), (5, 2, 0), (2, 2, 1));
+        Match.Dice(3, 1);
+        TestGame.Run("drag 12 9", "wait 3", "drag 12 11", "wait 3", "click playerUI0/finishTurn", "wait 2");
+        Match.Dice(5, 3);
+        TestGame.Run("drag bar 4", "wait 3", "click playerUI1/undo", "wait 3");
+        Assert.Equal(1, Match.Bar(1));
+        Assert.Equal(0, Match.Count(4, 1));
+        Assert.DoesNotContain(Match.Round.Dices, d => d.isUsed && d.dicenumbers != -1);
+        Assert.Equal("lit: 2 4", TestGame.Run("drag bar 2", "wait 3").Split('\n')[0]);
+        Assert.Equal(0, Match.Bar(1));
+    }
+
+    [Fact]
     public void BearingOffOnlyWithAllPiecesHome()
     {
         Match.Start("StartOfflineGame", (3, 2, 0), (8, 1, 0), (20, 2, 1));

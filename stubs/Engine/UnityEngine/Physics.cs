@@ -1,7 +1,7 @@
 // Stand-ins for Unity's input, camera and physics. The camera looks straight down: screen (x, y)
 // is world (x, z) and the screen z is the distance below the camera. Raycast hits the nearest
 // active box collider the ray crosses. A thrown Rigidbody moves and spins with damping, then rests
-// with its rotation snapped to right angles. No collisions are reported.
+// with the right-angle rotation nearest to where it is. No collisions are reported.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -146,14 +146,26 @@ namespace UnityEngine
             bool slow = velocity.magnitude < 0.3f && angularVelocity.magnitude < 0.5f && p.y <= floor + 0.01f;
             if (slow || moving > 3)
             {
-                var e = t.eulerAngles;
-                t.rotation = Quaternion.Euler(Snap(e.x), Snap(e.y), Snap(e.z));
+                t.rotation = Snap(t.rotation);
                 t.position = new Vector3(p.x, floor, p.z);
                 velocity = angularVelocity = Vector3.zero;
                 sleeping = true;
             }
         }
 
-        static float Snap(float angle) => (float)Math.Round(angle / 90) * 90;
+        /// <summary>The right-angle rotation nearest to q: of the 64 Euler triples of right angles
+        /// (all 24 such rotations), the one whose quaternion is closest.</summary>
+        static Quaternion Snap(Quaternion q)
+        {
+            Quaternion best = q;
+            float bestDot = -1;
+            for (int i = 0; i < 64; i++)
+            {
+                var r = Quaternion.Euler(i % 4 * 90, i / 4 % 4 * 90, i / 16 * 90);
+                float dot = Math.Abs(q.x * r.x + q.y * r.y + q.z * r.z + q.w * r.w);
+                if (dot > bestDot) { bestDot = dot; best = r; }
+            }
+            return best;
+        }
     }
 }
