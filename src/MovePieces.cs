@@ -89,6 +89,11 @@ public class MovePieces : MonoBehaviour
 
             _target.GetComponent<Piece>().SimpleGotoRowID(-3, true);
         }
+        else if (toRowID == 24)
+        {
+            // the mover's bar (an undone entry) is the opponent's bar here
+            _target.GetComponent<Piece>().SimpleGotoRowID(-5, true);
+        }
         else
         {
             Debug.Log("SimpleMoveToTargetforOpponent " + (23 - fromRow) + "  " + (23-toRowID));

@@ -73,6 +73,9 @@ public class OnlineHumanPlayer : Player, IMatchmakingCallbacks
                 }
             };
             if (OnlineTurnController.Instance.IsResumeGame) OnMatchStart();
+            // Back in its own turn, which starts again: the board that waited drops that turn's moves.
+            if (OnlineTurnController.Instance.IsResumeGame && PhotonHandlerBackgammon.instance.GetRoomCustomProperty(PhotonHandlerBackgammon.RoomKeys.PlayerTurn) == pv.Owner.NickName)
+                pv.RPC("RefillBoardRPC", RpcTarget.Others);
 
             ServerID = ServerHandler.GetClass<GetownDataApi>().id;
 
@@ -471,6 +474,7 @@ public class OnlineHumanPlayer : Player, IMatchmakingCallbacks
         hasTurn = false;
         EndRound();
         EndTimer();
+        ListOfMovementcontroller.Getmovement().ClearList();
 
         if (MovePieces.instance.WinConditionforPlayer(ID))
         {
@@ -536,6 +540,12 @@ public class OnlineHumanPlayer : Player, IMatchmakingCallbacks
 
 
 
+    }
+
+    [PunRPC]
+    public void RefillBoardRPC()
+    {
+        RowController.instance.FillPreviousBoard(((OnlineHumanPlayer)MovePieces.instance.Players[0]).AmIWhite());
     }
 
     public void ShowPlayersTurn()

@@ -167,7 +167,7 @@ public class PhotonHandlerBackgammon : MonoBehaviourPunCallbacks, IInRoomCallbac
         RoomDataKeep.RemoveRoomFromPlayerPrefs();
         GamePlayUiController.instance.winpanel.Setup(ServerHandler.GetClass<GetownDataApi>().usernameUI,
                 PlayerPrefs.GetString("Oppusername", ""), ServerHandler.GetClass<GetownDataApi>().avatarId,
-                PlayerPrefs.GetInt("_AvatarRPCID", 0), false, "OnJoinRoomFailed");
+                PlayerPrefs.GetInt("OppAvatarID", 0), false, "OnJoinRoomFailed");
         GamePlayUiController.instance.winpanel.gameObject.SetActive(true);
     }
 

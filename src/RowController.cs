@@ -89,6 +89,11 @@ public class RowController : MonoBehaviour
     public void FillPreviousBoard(bool makeForWhite)
     {
         Debug.Log("----------------------FillPreviousBoard");
+        // A board already built (the opponent came back to play its turn again) is built anew.
+        foreach (PieceKeeper keeper in RowList) DestroyImmediate(keeper.gameObject);
+        RowList.Clear();
+        foreach (PieceKeeper keeper in FinePos) foreach (GameObject piece in keeper.GetAllChild()) DestroyImmediate(piece);
+        foreach (PieceKeeper keeper in winnerPos) foreach (GameObject piece in keeper.GetAllChild()) DestroyImmediate(piece);
 
         string boardString =
                 PhotonHandlerBackgammon.instance.GetRoomCustomProperty(PhotonHandlerBackgammon.RoomKeys.boardData);
@@ -137,10 +142,15 @@ public class RowController : MonoBehaviour
                 {
                     finalID = (pid == 0 ? 1 : 0);
                 }
-                RowList[mirrored ? 23 - i : i].CreatePiece(pieceData.ID, pid, finalID );
+                // After the 24 rows come the bars and the borne-off places, player 0's first.
+                PieceKeeper keeper = i < 24 ? RowList[mirrored ? 23 - i : i] : (i < 26 ? FinePos : winnerPos)[mirrored ? 1 - i % 2 : i % 2];
+                keeper.CreatePiece(pieceData.ID, pid, finalID );
             }
                 
         }
+        foreach (PieceKeeper keeper in winnerPos) keeper.SetAllPieceRowID();
+        foreach (GameObject piece in FinePos[0].GetAllChild()) piece.GetComponent<Piece>().belongRow = 24;
+        foreach (GameObject piece in FinePos[1].GetAllChild()) piece.GetComponent<Piece>().belongRow = -1;
         
         
         

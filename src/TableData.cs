@@ -42,17 +42,21 @@ public class TableData : MonoBehaviour
     // send string
     public static string FillBoardPieceData()
     {
-        // Rebuilds the snapshot on every call: one RowData per RowList entry in order, each
-        // listing player id and piece id in child order.
+        // Rebuilds the snapshot on every call: one RowData per RowList entry in order, then the
+        // two bars (FinePos) and the two borne-off places (winnerPos), each listing player id and
+        // piece id in child order.
         instance.boardPieceData = new BoardPieceData();
         instance.boardPieceData.rowData = new List<RowData>();
+        List<PieceKeeper> keepers = new List<PieceKeeper>(instance.rowController.RowList);
+        keepers.AddRange(instance.rowController.FinePos);
+        keepers.AddRange(instance.rowController.winnerPos);
 
-        for (int i = 0; i < instance.rowController.RowList.Count; i++) {
+        for (int i = 0; i < keepers.Count; i++) {
             RowData rw = new RowData();
             instance.boardPieceData.rowData.Add(rw);
 
             rw.pieceData = new List<PieceData>();
-            foreach (GameObject item in instance.rowController.RowList[i].GetAllChild())
+            foreach (GameObject item in keepers[i].GetAllChild())
             {
                 PieceData td = new PieceData();
                 // Every row child must carry a Piece component.

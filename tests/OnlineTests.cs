@@ -1,3 +1,5 @@
+using Newtonsoft.Json;
+using Server;
 using UnityEngine;
 using Xunit;
 
@@ -171,14 +173,61 @@ public class OnlineTests : IClassFixture<ServerFixture>
             PlayTurn(a);
             b.Run("wait 2");
             PlayTurn(b);
-            string before = Board(a.Run("wait 3", "show")).Split("turn:")[0];
+            string turnStart = a.Run("wait 3", "show"), before = Board(turnStart).Split("turn:")[0];
+            Assert.DoesNotContain("undo", turnStart);
+            string waiting = Board(b.Run("show")).Split("turn:")[0];
+            int first = int.Parse(a.Run("click RollButon", "wait 4", "show").Split("dice: ")[1].Split(' ')[0]);
+            a.Run(first == 1 ? "drag 5 4" : "drag 12 " + (12 - first), "wait 3");
+            Assert.NotEqual(waiting, Board(b.Run("wait 1", "show")).Split("turn:")[0]);
             a.Quit();
             using var again = new HostProcess(server, a.Prefs);
             string shown = again.Run("wait 9", "show");
             Assert.Equal(2, EngineHostScene(shown));
             Assert.Equal(before, Board(shown).Split("turn:")[0]);
+            Assert.Equal(waiting, Board(b.Run("wait 1", "show")).Split("turn:")[0]);
             Assert.Contains("button playerUI0/RollButon", again.Run("wait 3", "show"));
         }
+    }
+
+    [Fact]
+    public void ResumeRebuildsTheBarsAndBorneOffPiecesOnTheRightSide()
+    {
+        // alice stored the board as she finished her turn: on her side she is player 0. After the
+        // 24 rows come player 0's bar, player 1's bar, player 0's pieces borne off, player 1's.
+        var places = Enumerable.Range(0, 28).Select(_ => new List<object>()).ToList();
+        int id = 0;
+        foreach (var (place, pid, count) in new[] { (5, 0, 12), (24, 0, 1), (26, 0, 2), (20, 1, 12), (25, 1, 2), (27, 1, 1) })
+            for (int k = 0; k < count; k++) places[place].Add(new { pid, ID = ++id });
+        string S(object value) => JsonConvert.SerializeObject(new { s = value is string text ? text : JsonConvert.SerializeObject(value) });
+        string board = JsonConvert.SerializeObject(new { rowData = places.Select(p => new { pieceData = p }) });
+        string state = Path.Combine(Path.GetTempPath(), "relay-" + Guid.NewGuid().ToString("N") + ".json");
+        File.WriteAllText(state, $$"""
+            [{"name": "R", "max": 2, "ttl": 30000, "master": 2, "nextActor": 3, "visible": false,
+              "members": [{"actor": 1, "nick": "tester", "user": "tester"}, {"actor": 2, "nick": "alice", "user": "alice"}],
+              "props": {"boardData": {{S(board)}}, "PlayerTurn": {{S("tester")}}, "RoomInitialized": {{S("true")}},
+                "PhotonUserData1": {{S(new { Username = "tester", isWite = true })}}, "PhotonUserData2": {{S(new { Username = "alice", isWite = false })}} } }]
+            """);
+        var relay = new Relay(ServerFixture.FreePort(), state);
+        relay.Start();
+        try
+        {
+            var settings = TestGame.Settings(server);
+            settings.RelayPort = relay.Port;
+            File.WriteAllText(settings.Prefs, "{\"token\": \"tester-token\", \"roomId\": \"R\"}");
+            TestGame.Start(settings);
+            TestGame.Run("wait 9");
+            Assert.Equal((12, 12), (Match.Count(3, 0), Match.Count(18, 1)));
+            Assert.Equal((2, 1, 1, 2), (Match.Bar(0), Match.Off(0), Match.Bar(1), Match.Off(1)));
+            Assert.All(RowController.instance.FinePos[0].GetAllChild(), p => Assert.Equal(24, p.GetComponent<Piece>().belongRow));
+
+            var gone = TestGame.Settings(server);
+            File.WriteAllText(gone.Prefs, "{\"token\": \"tester-token\", \"roomId\": \"R\", \"Oppusername\": \"alice\", \"OppAvatarID\": 3}");
+            TestGame.Start(gone);
+            string shown = TestGame.Run("wait 9", "show");
+            Assert.Contains("User2Name: alice", shown);
+            Assert.Contains("Winpanel/User2Image: [avatar3]", shown);
+        }
+        finally { relay.Stop(); }
     }
 
     static int EngineHostScene(string shown) => int.Parse(shown.Split("scene ")[1].Split('\n')[0]);
@@ -194,6 +243,9 @@ public class MirrorTests
         TestGame.Run("wait 2");
         Assert.Equal(1, Match.Count(9, 1));
         Assert.Equal(1, Match.Bar(0));
+        MovePieces.instance.SimpleMoveToTargetforOpponent(14, 24);
+        TestGame.Run("wait 2");
+        Assert.Equal((0, 1), (Match.Count(9, 1), Match.Bar(1)));
         MovePieces.instance.SimpleMoveToTargetforOpponent(3, -2);
         TestGame.Run("wait 2");
         Assert.Equal(0, Match.Count(20, 1));

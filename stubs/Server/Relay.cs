@@ -4,7 +4,8 @@
 // game's server plugin part around a match: it keeps event 1's start data, answers event 2
 // [winner server id] with event 2 [bet, room, winner server id] to everyone in the room, and sends
 // event 3 (ShutDown) to every room when it stops. With a state file, the rooms outlast a restart:
-// their players come back as inactive, and may rejoin within the room's time-to-live.
+// their players come back as inactive, and may rejoin within the room's time-to-live; when it
+// ends, those still in the room are told that the player has left.
 using System.Net;
 using System.Net.Sockets;
 using Newtonsoft.Json;
@@ -262,7 +263,10 @@ public class Relay
         foreach (var room in rooms.Values.ToList())
         {
             foreach (var member in room.members.Where(x => x.conn == null && (DateTime.UtcNow - x.inactiveSince).TotalMilliseconds > room.ttl).ToList())
+            {
                 Remove(room, member);
+                foreach (var other in room.Active) other.conn.Send(new JObject { ["op"] = "leftPlayer", ["actor"] = member.actor });
+            }
             if (room.members.Count == 0) rooms.Remove(room.name);
         }
     }
