@@ -227,7 +227,11 @@ public class OnlineTests : IClassFixture<ServerFixture>
             Assert.Contains("User2Name: alice", shown);
             Assert.Contains("Winpanel/User2Image: [avatar3]", shown);
         }
-        finally { relay.Stop(); }
+        finally
+        {
+            relay.Stop();
+            PhotonHandlerBackgammon.onDisconnedted = null; // a static of the match: later tests in this process run without it
+        }
     }
 
     static int EngineHostScene(string shown) => int.Parse(shown.Split("scene ")[1].Split('\n')[0]);
