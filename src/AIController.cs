@@ -145,9 +145,9 @@ public class AIController : Player
 
     public int GetBestMove()
     {
-        // Moves scoring -100 or lower are never chosen. The result is -1 when the list is empty or
-        // no score beats -100. On a tie the strict > keeps the earliest move.
-        int score = -100;
+        // Any move beats no move, whatever its score. The result is -1 only when the list is empty.
+        // On a tie the strict > keeps the earliest move.
+        int score = int.MinValue;
         int tempBestMove = -1;
 
         for (int i = 0; i < allMoves.Count; i++)

@@ -24,7 +24,7 @@ public class BaseAPI : MonoBehaviour
 
             yield return webRequest.SendWebRequest();
 
-            if (webRequest.isNetworkError)
+            if (webRequest.isNetworkError || webRequest.isHttpError)
             {
                 Debug.Log(FnalUrl);
                 Debug.Log("Error: " + webRequest.error);
@@ -63,7 +63,7 @@ public class BaseAPI : MonoBehaviour
 
         using (UnityWebRequest www = UnityWebRequest.Post(FnalUrl, form))
         {
-            www.SetRequestHeader("Content-Type", "application/json");
+            www.SetRequestHeader("Content-Type", "application/x-www-form-urlencoded");
             www.SetRequestHeader("Accept", "application/json");
             if (!string.IsNullOrEmpty(ServerHandler.instance.Token))
             {
@@ -139,6 +139,7 @@ public class BaseAPI : MonoBehaviour
 
             
         }
+        uwr.Dispose();
     }
     
     public IEnumerator PutRequest(string url,string json,  Action<string> onSucessful, Action<string> onFailed)
@@ -158,7 +159,7 @@ public class BaseAPI : MonoBehaviour
         }
 
         yield return uwr.SendWebRequest();
-        if (uwr.isNetworkError)
+        if (uwr.isNetworkError || uwr.isHttpError)
         {
             Debug.Log("Error While Sending PutRequest: " + uwr.error);
             onFailed?.Invoke(uwr.error);
@@ -168,6 +169,6 @@ public class BaseAPI : MonoBehaviour
             Debug.Log("Received PutRequest: " + uwr.downloadHandler.text);
             onSucessful?.Invoke(uwr.downloadHandler.text);
         }
-        
+        uwr.Dispose();
     }
 }

@@ -126,7 +126,7 @@ public class GetUserProductsApI: BaseAPI
                 jsonSerializerSettings.NullValueHandling = NullValueHandling.Ignore;
                                jsonSerializerSettings.MissingMemberHandling = MissingMemberHandling.Ignore;
 
-                myDeserializedClass = JsonConvert.DeserializeObject<Root>(txt);
+                myDeserializedClass = JsonConvert.DeserializeObject<Root>(txt, jsonSerializerSettings);
                 
                 allProduct.Clear();
                 

@@ -65,6 +65,7 @@ public class GetUserWalletAPI: BaseAPI
             {
                 Error = (sender, args) =>
                 {
+                    args.ErrorContext.Handled = true;
                     ServerHandler.instance.ClearToken();
                     StopAllCoroutines();
                     SceneManager.LoadScene(1); // when user not have token and try to do something while it should registered at first
@@ -75,22 +76,28 @@ public class GetUserWalletAPI: BaseAPI
 
             if (OnTALDAVIOUpdate != null)
             {
-                OnTALDAVIOUpdate(myDeserializedClass.data.Find(x => x.type == "taldavio").coin.ToString());
+                OnTALDAVIOUpdate(GetTALDAVIO());
             }
             if (OnUSDTUpdate != null)
             {
-                OnUSDTUpdate(myDeserializedClass.data.Find(x => x.type == "usdt").coin.ToString());
+                OnUSDTUpdate(GetUSDT());
             }
 
-            usdt = myDeserializedClass.data.Find(x => x.type == "usdt").coin;
-            taldavio = myDeserializedClass.data.Find(x => x.type == "taldavio").coin;
+            usdt = int.Parse(GetUSDT());
+            taldavio = int.Parse(GetTALDAVIO());
 
 
         },
             (txt) =>
             {
                 Debug.Log("Error: ");
-                onFailed(txt);
+                if (txt == "HTTP/1.1 401 Unauthorized")
+                {
+                    // the server does not know the token: it is cleared and the login shows again
+                    ServerHandler.instance.ClearToken();
+                    Loading.Hide();
+                }
+                onFailed?.Invoke(txt);
             }
             ));
     }

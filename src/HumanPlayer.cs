@@ -100,7 +100,7 @@ public class HumanPlayer : Player
 
         }
 
-        if (piece.belongRow > 0 && piece.belongRow < 24)
+        if (piece.belongRow >= 0 && piece.belongRow < 24)
         {
             PieceKeeper keeper = RowController.instance.RowList[piece.belongRow];
 

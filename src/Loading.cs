@@ -88,6 +88,7 @@ public class Loading : MonoBehaviour
             instance.okRoot_onOk.onClick.AddListener(() =>
             {
                 onOk();
+                instance.dialogboxRoot.SetActive(false);
             });
         }
         if (hasCancel)

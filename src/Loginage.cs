@@ -12,6 +12,7 @@ public class Loginage : MonoBehaviour
         {
             Loading.Hide();
             SceneManager.LoadScene(1);
+            return;
         }
         if (!string.IsNullOrEmpty(ServerHandler.instance.GetToken()))
         {

@@ -19,6 +19,7 @@ public class NotEnoughMoneyWarning : MonoBehaviour
     public void Setup( string _moneyType)
     {
         moneyType = _moneyType;
+        gameObject.SetActive(false); // shown already: OnEnable runs again for this money type
         gameObject.SetActive(true);
     }
 

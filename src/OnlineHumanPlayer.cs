@@ -105,7 +105,7 @@ public class OnlineHumanPlayer : Player, IMatchmakingCallbacks
                 };
 
                 //save on room
-                if (PhotonHandlerBackgammon.instance.GetRoomCustomProperty(PhotonHandlerBackgammon.RoomKeys.PhotonUserData1) == "")
+                if (PhotonNetwork.IsMasterClient)
                 {
                     PhotonHandlerBackgammon.instance.SetRoomCustomProperty(PhotonHandlerBackgammon.RoomKeys.PhotonUserData1, JsonConvert.SerializeObject(pud));
 
@@ -286,7 +286,7 @@ public class OnlineHumanPlayer : Player, IMatchmakingCallbacks
             }
 
         }
-        if (target.belongRow > 0 && target.belongRow < 24)
+        if (target.belongRow >= 0 && target.belongRow < 24)
         {
             PieceKeeper pk = RowController.instance.RowList[(int)target.belongRow];
             if (go.GetInstanceID() != pk.GetPlayablePiece(target.playerID).GetInstanceID())

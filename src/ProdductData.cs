@@ -90,7 +90,7 @@ public class ProdductData : MonoBehaviour
         {
             ServerHandler.GetClass<GetUserProductsApI>().allProduct.Find((GetUserProductsApI.productsClass r) => {
                 return r.state == GetUserProductsApI.ProductStateEnum.Onboard;
-            }).state = GetUserProductsApI.ProductStateEnum.Owned;
+            })?.state = GetUserProductsApI.ProductStateEnum.Owned;
             ServerHandler.GetClass<GetUserProductsApI>().allProduct.Find((GetUserProductsApI.productsClass r) => {
                 return r.id == productID;
             }).state = GetUserProductsApI.ProductStateEnum.Onboard;

@@ -102,8 +102,8 @@ public class matchMakingPanel : MonoBehaviour
 
     }
     /// <summary>
-    /// Cancel opens at once, but search stays locked for 10 seconds, then unlocks even if nobody
-    /// was found.
+    /// Cancel opens at once, but search stays locked for 10 seconds, then unlocks unless an
+    /// opponent was found.
     /// </summary>
     public void SerahAgainReady()
     {
@@ -121,7 +121,7 @@ public class matchMakingPanel : MonoBehaviour
         InvokeDelegate(() =>
         {
             // Invoked 10 seconds later
-            search.interactable = true;
+            search.interactable = !User2Image.gameObject.activeSelf;
 
         }, 10);
     }

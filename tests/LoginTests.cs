@@ -91,6 +91,11 @@ public class LoginTests : IClassFixture<ServerFixture>
         Assert.Equal("", PlayerPrefs.GetString("token"));
         Assert.Contains("teterCoin: 0\n", Commands.Show());
         Assert.Contains("MainMneuPanel/flag: [flag0]", Commands.Show());
+        // The server refuses the wallet and the email change with no token: the menu stays and the
+        // email is not shown as changed.
+        string shown = TestGame.Run("click ShowProfile", "click ShowChangeEmailPanel", "type inputEmail me@example.com", "click UpdateEmail", "wait 3", "show");
+        Assert.Contains("Email: \n", shown);
+        Assert.Contains("button ShowChangeEmailPanel", shown);
     }
 
     [Fact]
@@ -130,6 +135,9 @@ public class LoginTests : IClassFixture<ServerFixture>
         TestGame.Start(settings);
         TestGame.Run("wait 6");
         Assert.False(PlayerPrefs.HasKey("token"));
+        Assert.Equal(0, EngineHost.sceneIndex);
+        Assert.Contains("button Login", Commands.Show());
+        Assert.DoesNotContain("img: [spinner]", Commands.Show());
     }
 
     [Fact]
@@ -165,6 +173,7 @@ public class LoginTests : IClassFixture<ServerFixture>
         Loading.ShowDialog("Saved.", false, () => pressed = "ok", null);
         TestGame.Run("click okRoot_onOk");
         Assert.Equal("ok", pressed);
+        Assert.DoesNotContain("Dialogtext", Commands.Show());
     }
 
     [Fact]

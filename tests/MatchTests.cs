@@ -146,6 +146,24 @@ public class MatchTests
         Assert.Equal(0, Match.Round.currentPlayerID);
         Assert.True(Match.Count(6, 1) < 2 || Match.Count(0, 1) < 2);
         Assert.Equal(4, Enumerable.Range(0, 24).Sum(r => Match.Count(r, 1)) + Match.Bar(1));
+
+        // A table that scores every move at -100 or lower still leaves the computer its moves.
+        Match.Start("StartOfflineGame", (12, 2, 0), (5, 2, 0), (6, 2, 1), (0, 2, 1));
+        foreach (var entry in AIController.instance.difficulty.SelectMany(d => d.score)) entry.score = -100;
+        Match.Dice(6, 6);
+        TestGame.Run("wait 22.6");
+        Assert.Equal(0, Match.Round.currentPlayerID);
+        Assert.True(Match.Count(6, 1) < 2 || Match.Count(0, 1) < 2);
+    }
+
+    [Fact]
+    public void OnlyTheTopPieceOfARowCanBePicked()
+    {
+        Match.Start("StartOfflineGame", (0, 2, 0), (5, 2, 0), (20, 2, 1));
+        Match.Dice(6, 5);
+        var human = (HumanPlayer)MovePieces.instance.Players[0];
+        Assert.False(human.IsPickable(Match.Keeper(0).GetAllChild().First()));
+        Assert.True(human.IsPickable(Match.Keeper(0).GetAllChild().Last()));
     }
 
     [Fact]

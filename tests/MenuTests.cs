@@ -21,6 +21,25 @@ public class MenuTests : IClassFixture<ServerFixture>
         string shown = Commands.Show();
         Assert.Contains("teterCoin: 100\n", shown);
         Assert.Contains("ecgCoin: 20\n", shown);
+
+        // An answer that holds a wallet of one type only: the other one counts as empty.
+        var listener = new System.Net.HttpListener();
+        int port = ServerFixture.FreePort();
+        listener.Prefixes.Add("http://127.0.0.1:" + port + "/api/");
+        listener.Start();
+        listener.BeginGetContext(r =>
+        {
+            var context = listener.EndGetContext(r);
+            context.Response.OutputStream.Write(System.Text.Encoding.UTF8.GetBytes("{\"data\": [{\"id\": 1, \"coin\": 7, \"type\": \"usdt\"}]}"));
+            context.Response.Close();
+        }, null);
+        ServerHandler.instance.Serveraddsress = "http://127.0.0.1:" + port + "/api/";
+        MainMenuController.instance.UpdateWallet();
+        shown = TestGame.Run("wait 0.5", "show");
+        listener.Stop();
+        Assert.Contains("teterCoin: 7\n", shown);
+        Assert.Contains("ecgCoin: 0\n", shown);
+        Assert.Equal(7, ServerHandler.GetClass<GetUserWalletAPI>().usdt);
     }
 
     [Fact]

@@ -51,11 +51,13 @@ public class OnlineTests : IClassFixture<ServerFixture>
             Assert.Contains("user1Name: tester", shown);
             Assert.Contains("matchMakingPanel/User1Image: [avatar0]", shown);
             Assert.Contains("CurrentUsersCount: 1  other User(s) is connected", shown);
-            a.Run("click search");
+            a.Run("click search", "wait 8");
             b.Run("click search", "wait 0.5");
             var (sa, sb) = HostProcess.Both(a, b, "wait 1", "show");
             Assert.Contains("user2Name: alice", sa);
             Assert.Contains("user2Name: tester", sb);
+            // 10 s after the search began, the opponent found keeps it locked.
+            Assert.Contains("button search (cannot be pressed)", a.Run("wait 1.5", "show"));
             (sa, sb) = HostProcess.Both(a, b, "wait 4", "show");
             Assert.DoesNotContain("user1Name", sa);
             Assert.DoesNotContain("user1Name", sb);
