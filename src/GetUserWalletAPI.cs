@@ -74,14 +74,7 @@ public class GetUserWalletAPI: BaseAPI
             
             onSucessful?.Invoke(txt);
 
-            if (OnTALDAVIOUpdate != null)
-            {
-                OnTALDAVIOUpdate(GetTALDAVIO());
-            }
-            if (OnUSDTUpdate != null)
-            {
-                OnUSDTUpdate(GetUSDT());
-            }
+            UpdateUI();
 
             usdt = int.Parse(GetUSDT());
             taldavio = int.Parse(GetTALDAVIO());
