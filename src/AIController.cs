@@ -54,12 +54,12 @@ public class AIController : Player
     public void PlayAI()
     {
         aiTurn = true;
-        StartCoroutine(PlayeAIIE2());
+        StartCoroutine(PlayAIIE());
     }
 
-    IEnumerator PlayeAIIE2()
+    IEnumerator PlayAIIE()
     {
-        Debug.Log("PlayeAIIE2");
+        Debug.Log("PlayAIIE");
         MovePieces.instance.DropDice();
 
         while (!MovePieces.instance.dicesTosteFinished)
@@ -92,7 +92,7 @@ public class AIController : Player
         }
 
         aiTurn = false;
-        Debug.Log("PlayeAIIE2 AI turn is finished");
+        Debug.Log("PlayAIIE AI turn is finished");
     }
 
     public void ListAllPlayablePieces()
@@ -257,7 +257,7 @@ public class AIController : Player
 
         if (MovePieces.instance.WinConditionforPlayer(1))
         {
-            MovePieces.instance.winner.SetAIAsWiner();
+            MovePieces.instance.winner.SetAIAsWinner();
         }
 
         playing = false;

@@ -26,7 +26,7 @@ public class DiceController : MonoBehaviour
     {
         foreach (Throwball dice in Dices)
         {
-            dice.ToastDice2();
+            dice.ToastDice();
         }
         while (Dices[0].state != Throwball.DiceStateEnum.finished || Dices[1].state != Throwball.DiceStateEnum.finished)
         {
@@ -43,7 +43,7 @@ public class DiceController : MonoBehaviour
     void ShowDices(int[] numbers)
     {
         MovePieces.instance.roundData.FillDiceNumber(numbers);
-        SoundDatabase.instance.DieceHitBoard();
+        SoundDatabase.instance.DiceHitBoard();
         MovePieces.instance.dicesTosteFinished = true;
     }
 

@@ -50,7 +50,7 @@ public class GamePlayUiController : MonoBehaviour
     /// </summary>
     public void GameResign()
     {
-        MovePieces.instance.winner.SetOpponentAsWiner();
+        MovePieces.instance.winner.SetOpponentAsWinner();
         if (PhotonNetwork.InRoom)
         {
             PhotonHandlerBackgammon.instance.WinnerApiCaller(MovePieces.instance.winner.GetWinnerServerID());

@@ -157,12 +157,12 @@ public class HumanPlayer : Player
         }
         if (MovePieces.instance._finalDistance == maxDistToRow)
         {
-            MovePieces.instance.targetData.Reste();
+            MovePieces.instance.targetData.Reset();
         }
     }
     public void ResetHighlightedRow()
     {
-        PieceKeeper.ResetAllPiceLightsAndScale();
+        PieceKeeper.ResetAllPieceLightsAndScale();
 
         RowController.instance.winnerPos[0].LightPos.transform.localScale = Vector3.one;
         RowController.instance.winnerPos[1].LightPos.transform.localScale = Vector3.one;
@@ -201,7 +201,7 @@ public class HumanPlayer : Player
             MovePieces.instance.roundData.TurnFinished();
             if (ID == 0)
             {
-                MovePieces.instance.winner.SetOpponentAsWiner();
+                MovePieces.instance.winner.SetOpponentAsWinner();
             }
             else
             {

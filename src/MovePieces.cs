@@ -336,7 +336,7 @@ public class MovePieces : MonoBehaviour
 
     public bool WinConditionforPlayer(int i)
     {
-        return ( PieceKeeper.GetCountOfPlayablePeace(i) == 0);
+        return ( PieceKeeper.GetCountOfPlayablePieces(i) == 0);
     }
 
 
@@ -354,7 +354,7 @@ public class MovePieces : MonoBehaviour
         while (instance.winner.HasWinner() == false)
 		{
             yield return null;
-            roundData.ChagePlayer();
+            roundData.ChangePlayer();
             dicesTosteFinished = false;
             yield return StartCoroutine(Players[0].TurnControl());
        
@@ -366,7 +366,7 @@ public class MovePieces : MonoBehaviour
 
             Debug.Log("GameManager player turn is finished");
 
-            roundData.ChagePlayer();
+            roundData.ChangePlayer();
             dicesTosteFinished = false;
             yield return new WaitForSeconds(1.5f);
             yield return StartCoroutine(Players[1].TurnControl());

@@ -341,11 +341,11 @@ public class OnlineHumanPlayer : Player, IMatchmakingCallbacks
             MovePieces.instance._lightPosObject.transform.localScale = 1.2f * Vector3.one;
 
         if (MovePieces.instance._finalDistance == maxDistToRow)
-            MovePieces.instance.targetData.Reste();
+            MovePieces.instance.targetData.Reset();
     }
     public void ResetHighlightedRow()
     {
-        PieceKeeper.ResetAllPiceLightsAndScale();
+        PieceKeeper.ResetAllPieceLightsAndScale();
         RowController.instance.winnerPos[0].LightPos.transform.localScale = Vector3.one;
         RowController.instance.winnerPos[1].LightPos.transform.localScale = Vector3.one;
         foreach (PieceKeeper pk in RowController.instance.RowList)
@@ -420,7 +420,7 @@ public class OnlineHumanPlayer : Player, IMatchmakingCallbacks
                 GamePlayUiController.GetPlayerUI().OnFinishButton();
                 MovePieces.instance.dicesTosteFinished = true;
                 MovePieces.instance.roundData.TurnFinished();
-                MovePieces.instance.winner.SetOpponentAsWiner();
+                MovePieces.instance.winner.SetOpponentAsWinner();
                 PhotonHandlerBackgammon.instance.WinnerApiCaller(MovePieces.instance.winner.GetWinnerServerID());
                 Debug.Log("player " + pv.Owner.NickName + "time finish");
             }
@@ -480,7 +480,7 @@ public class OnlineHumanPlayer : Player, IMatchmakingCallbacks
         {
 
             Debug.Log("player "+ID+" win condition");
-            MovePieces.instance.winner.SetPlayerAsWiner();
+            MovePieces.instance.winner.SetPlayerAsWinner();
 
             PhotonHandlerBackgammon.instance.WinnerApiCaller(ServerID);
 
@@ -530,7 +530,7 @@ public class OnlineHumanPlayer : Player, IMatchmakingCallbacks
     {
         
         Debug.Log("PunRPCChangePlayer");
-        MovePieces.instance.roundData.ChagePlayer();
+        MovePieces.instance.roundData.ChangePlayer();
 
 
         OnlineTurnController.Instance.currentTurnName = MovePieces.instance.Players[MovePieces.instance.roundData.currentPlayerID].photonView.Owner.NickName;

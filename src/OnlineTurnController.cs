@@ -59,7 +59,7 @@ public class OnlineTurnController : MonoBehaviour
             return;
         }
         IsResumeGame = true;
-        PhotonMacthmaingCallbaksInit();
+        PhotonMatchmakingCallbacksInit();
 
         PhotonHandlerBackgammon.instance.JoinRoom(RoomDataKeep.GetLastRoom());
 
@@ -75,7 +75,7 @@ public class OnlineTurnController : MonoBehaviour
     }
 
     [ContextMenu("Start Online Match")]
-    public void PhotonMacthmaingCallbaksInit()
+    public void PhotonMatchmakingCallbacksInit()
     {
         PhotonHandlerBackgammon.onJoinedRoom = () =>
         {
@@ -86,7 +86,7 @@ public class OnlineTurnController : MonoBehaviour
             InitOnlineGame();
             inOnlineGame = true;
             RoomDataKeep.SaveRoom();
-            UIPlayer.timerPused = false;
+            UIPlayer.timerPaused = false;
 
 
 
@@ -95,11 +95,11 @@ public class OnlineTurnController : MonoBehaviour
         PhotonHandlerBackgammon.onCreatedRoom = () =>
         {
         };
-        PhotonHandlerBackgammon.onDisconnedted = () =>
+        PhotonHandlerBackgammon.onDisconnected = () =>
         {
-            Debug.Log("onDisconnedted");
+            Debug.Log("onDisconnected");
 
-            UIPlayer.timerPused = true;
+            UIPlayer.timerPaused = true;
             inOnlineGame = false;
             HUDMessages.instance.ShowmyselfDisconnected(30, () =>
             {
@@ -123,7 +123,7 @@ public class OnlineTurnController : MonoBehaviour
             HUDMessages.instance.OpponentBackToGame();
 
             Debug.Log("onPlayerEnteredRoom " + player.NickName);
-            UIPlayer.timerPused = false;
+            UIPlayer.timerPaused = false;
   
 
             PhotonNetwork.CurrentRoom.IsVisible = false;
@@ -148,7 +148,7 @@ public class OnlineTurnController : MonoBehaviour
             if (GamePlayUiController.instance.winpanel.gameObject.activeInHierarchy) { return; }
             Debug.Log("onPlayerLeftRoom WinnerNickName=" + MovePieces.instance.winner.GetWinner());
             if (MovePieces.instance.winner.HasWinner()) { return; }
-            UIPlayer.timerPused = true;
+            UIPlayer.timerPaused = true;
             HUDMessages.instance.ShowMessage(HUDMessagesEnum.OpponentDisconnected,()=> {
                 int index = -1;
                 if (MovePieces.instance.Players[0].photonView.Owner.NickName == PhotonNetwork.NickName)
@@ -200,7 +200,7 @@ public class OnlineTurnController : MonoBehaviour
     [PunRPC]
     public void MatchMakingHandler()
     {
-        StartCoroutine(MachMakingHandlerIE());
+        StartCoroutine(MatchMakingHandlerIE());
 
     }
 
@@ -312,7 +312,7 @@ public class OnlineTurnController : MonoBehaviour
 
 
         Debug.Log("----------------startmatch");
-        PhotonHandlerBackgammon.instance.RaseEvent(4, new object[] { "" });
+        PhotonHandlerBackgammon.instance.RaiseEvent(4, new object[] { "" });
         (MovePieces.instance.Players[0] as OnlineHumanPlayer).OnMatchStart?.Invoke();
         pv.RPC("MatchMakingHandler", RpcTarget.All);
 
@@ -326,7 +326,7 @@ public class OnlineTurnController : MonoBehaviour
 
     }
 
-    IEnumerator MachMakingHandlerIE()
+    IEnumerator MatchMakingHandlerIE()
     {
         yield return new WaitForSecondsRealtime(3f);
 

@@ -16,7 +16,7 @@ public class PhotonHandlerBackgammon : MonoBehaviourPunCallbacks, IInRoomCallbac
     public string nickName;
     public static Action onJoinedRoom;
     public static Action onCreatedRoom;
-    public static Action onDisconnedted;
+    public static Action onDisconnected;
     public static Action onLeft;
     public static Action onjoinedLobby;
     public static Action onConnectedToMaster;
@@ -85,9 +85,9 @@ public class PhotonHandlerBackgammon : MonoBehaviourPunCallbacks, IInRoomCallbac
     public override void OnDisconnected(DisconnectCause cause)
     {
         Debug.LogError("Disconnected cause=" + cause);
-        if(onDisconnedted!=null)
+        if(onDisconnected!=null)
         Debug.LogError("calling ondisconnected");
-        onDisconnedted?.Invoke();
+        onDisconnected?.Invoke();
     }
 
    
@@ -141,7 +141,7 @@ public class PhotonHandlerBackgammon : MonoBehaviourPunCallbacks, IInRoomCallbac
         {
             return;
         }
-        UIPlayer.timerPused = true;
+        UIPlayer.timerPaused = true;
 
         HUDMessages.instance.ShowMessage(HUDMessagesEnum.OpponentDisconnected, () =>
         {
@@ -240,9 +240,9 @@ public class PhotonHandlerBackgammon : MonoBehaviourPunCallbacks, IInRoomCallbac
         PhotonNetwork.RemoveCallbackTarget(this);
     }
 
-    public void RaseEvent(byte code, object[] content)
+    public void RaiseEvent(byte code, object[] content)
     {
-        Debug.Log("RaseEvent "+ code);
+        Debug.Log("RaiseEvent "+ code);
         RaiseEventOptions options = new RaiseEventOptions();
         options.Receivers = ReceiverGroup.Others;
         PhotonNetwork.RaiseEvent(code, content, options, SendOptions.SendReliable);
@@ -251,7 +251,7 @@ public class PhotonHandlerBackgammon : MonoBehaviourPunCallbacks, IInRoomCallbac
     public const byte PhotonEvent_SendStartGame = 1;
     public const byte PhotonEvent_FinishGame = 2;
     public const byte ShutDown = 3;
-    public const byte PhotonEvent__startGame = 4;
+    public const byte PhotonEvent_StartGame = 4;
 
 
     public void OnEvent(ExitGames.Client.Photon.EventData photonEvent)
@@ -289,9 +289,9 @@ public class PhotonHandlerBackgammon : MonoBehaviourPunCallbacks, IInRoomCallbac
             LeaveRoom("server shutdown");
         }
 
-        if (eventcode == PhotonEvent__startGame)
+        if (eventcode == PhotonEvent_StartGame)
         {
-            Debug.Log("--------------------------OnEvent PhotonEvent__startGame");
+            Debug.Log("--------------------------OnEvent PhotonEvent_StartGame");
             (MovePieces.instance.Players[0] as OnlineHumanPlayer).OnMatchStart?.Invoke();
         }
     }

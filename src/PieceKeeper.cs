@@ -121,7 +121,7 @@ public class PieceKeeper : MonoBehaviour
         LightIndicators.SetActive(state);
     }
 
-    public static void ResetAllPiceLightsAndScale()
+    public static void ResetAllPieceLightsAndScale()
     {
         for (int i = 0; i < Rows.Length; i++)
         {
@@ -232,7 +232,7 @@ public class PieceKeeper : MonoBehaviour
         return true;
     }
 
-    public static int GetCountOfPlayablePeace(int playerId)
+    public static int GetCountOfPlayablePieces(int playerId)
     {
         int count = 0;
         for ( int i = 0;i<Rows.Length; i++)

@@ -101,13 +101,13 @@ public class RoundDataClass
             OnlineTurnController.pv.RPC("RPCOnlineTurnFinished", Photon.Pun.RpcTarget.Others);
     }
 
-    public void ChagePlayer()
+    public void ChangePlayer()
     {
         turnFinished = false;
         Reset();
         currentPlayerID = currentPlayerID == 0 ? 1 : 0;
         isClockwise = currentPlayerID == 1;
-        Debug.Log($"ChagePlayer currentPlayerID={currentPlayerID}   isClockWise={isClockwise}");
+        Debug.Log($"ChangePlayer currentPlayerID={currentPlayerID}   isClockWise={isClockwise}");
         MovePieces.instance.turncount++;
         currentPlayerName = MovePieces.instance.Players[currentPlayerID].UserNameUI;
     }

@@ -29,7 +29,7 @@ public class SoundDatabase : MonoBehaviour
         // The int Random.Range excludes its max, so any clip can be picked. An empty array throws.
         pieceHitBoardAudioSources.PlayOneShot(pieceHitBoard[Random.Range(0, pieceHitBoard.Length)]);
     }
-    public void DieceHitBoard()
+    public void DiceHitBoard()
     {
         diceAudioSources.PlayOneShot(diceSounds[Random.Range(0, diceSounds.Length)]);
     }

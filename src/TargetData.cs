@@ -15,7 +15,7 @@ public class TargetData
     /// </summary>
     public PieceKeeper lightPieceKeeper;
 
-    public void Reste()
+    public void Reset()
     {
         FinalRowID = -1;
         DiceNumberUsed = -1;

@@ -50,13 +50,13 @@ public class Throwball : MonoBehaviour
         {
             if (OnlineTurnController.IsMyturn())
             {
-                ToastDice2();
+                ToastDice();
 
             }
         }
         else
         {
-            ToastDice2();
+            ToastDice();
         }
 
         
@@ -73,7 +73,7 @@ public class Throwball : MonoBehaviour
         }
     }
 
-    public void ToastDice2()
+    public void ToastDice()
     {
 
         // ResetPos sets BeforeThrow, so the state change to waitForSteady must come after it.
@@ -83,12 +83,12 @@ public class Throwball : MonoBehaviour
         rb.useGravity = true;
 
         // The start rotation reuses the torque range scaled by 70 as Euler degrees.
-        gameObject.transform.rotation = Quaternion.Euler(RandomVertor3(diceInitDataClass[GetCurrentPlayer()].Torquemin, diceInitDataClass[GetCurrentPlayer()].TorqueMax) * 70);
+        gameObject.transform.rotation = Quaternion.Euler(RandomVector3(diceInitDataClass[GetCurrentPlayer()].Torquemin, diceInitDataClass[GetCurrentPlayer()].TorqueMax) * 70);
 
-        Vector3 torquevector = RandomVertor3(diceInitDataClass[GetCurrentPlayer()].Torquemin,diceInitDataClass[GetCurrentPlayer()].TorqueMax);
+        Vector3 torquevector = RandomVector3(diceInitDataClass[GetCurrentPlayer()].Torquemin,diceInitDataClass[GetCurrentPlayer()].TorqueMax);
         rb.AddTorque(torquevector);
 
-        Vector3 Forcvector = RandomVertor3(diceInitDataClass[GetCurrentPlayer()].ForceMin, diceInitDataClass[GetCurrentPlayer()].ForceMax);
+        Vector3 Forcvector = RandomVector3(diceInitDataClass[GetCurrentPlayer()].ForceMin, diceInitDataClass[GetCurrentPlayer()].ForceMax);
         rb.AddForce(Forcvector);
     }
 
@@ -139,7 +139,7 @@ public class Throwball : MonoBehaviour
         currentCollisions.Remove(col.gameObject);
     }
 
-    public Vector3 RandomVertor3(Vector3 min, Vector3 max)
+    public Vector3 RandomVector3(Vector3 min, Vector3 max)
     {
         Vector3 torquevector;
         torquevector.x = Random.Range(min.x, max.x);

@@ -74,11 +74,11 @@ public class UIPlayer : MonoBehaviour
     /// <summary>
     /// Static, so pausing stops every player's timer at once.
     /// </summary>
-    public static bool timerPused;
+    public static bool timerPaused;
 
     private void Update()
     {
-        if (timerPused) { return; }
+        if (timerPaused) { return; }
 
         if (enableTimer)
         {

@@ -12,14 +12,14 @@ public class Winner
 
     private string WinnerServerID;
 
-    public void SetPlayerAsWiner()
+    public void SetPlayerAsWinner()
     {
-        Debug.Log("SetPlayerAsWiner");
+        Debug.Log("SetPlayerAsWinner");
         _winnerNickName = PhotonNetwork.NickName;
         GetWinner();
     }
 
-    public void SetOpponentAsWiner()
+    public void SetOpponentAsWinner()
     {
         if (OnlineTurnController.Instance.inOnlineGame)
         {
@@ -34,10 +34,10 @@ public class Winner
 
     }
 
-    public void SetAIAsWiner()
+    public void SetAIAsWinner()
     {
 
-        Debug.Log("SetAIAsWiner");
+        Debug.Log("SetAIAsWinner");
         _winnerNickName = MovePieces.instance.Players[1].name;
         GetWinner();
     }

@@ -47,7 +47,7 @@ public class Winpanel : MonoBehaviour
         if (OnlineTurnController.Instance.inOnlineGame)
         {
             // Clears the connection callbacks so leaving the match does not trigger them.
-            PhotonHandlerBackgammon.onDisconnedted = null;
+            PhotonHandlerBackgammon.onDisconnected = null;
             PhotonHandlerBackgammon.onConnectedToMaster = null;
         }
 

@@ -85,11 +85,11 @@ public class matchMakingPanel : MonoBehaviour
             PhotonHandlerBackgammon.onConnectedToMaster = () =>
             {
 
-                SerahAgainReady();
+                SearchAgainReady();
             };
 
             //Triming For Disconnected.
-            PhotonHandlerBackgammon.onDisconnedted = () =>
+            PhotonHandlerBackgammon.onDisconnected = () =>
             {
                 PhotonHandlerBackgammon.instance.ConnectToServer();
             };
@@ -97,7 +97,7 @@ public class matchMakingPanel : MonoBehaviour
         }
         else
         {
-            SerahAgainReady();
+            SearchAgainReady();
         }
 
     }
@@ -105,12 +105,12 @@ public class matchMakingPanel : MonoBehaviour
     /// Cancel opens at once, but search stays locked for 10 seconds, then unlocks unless an
     /// opponent was found.
     /// </summary>
-    public void SerahAgainReady()
+    public void SearchAgainReady()
     {
-        Debug.Log("SerahAgainReady");
+        Debug.Log("SearchAgainReady");
 
         //Register Callbacks
-        OnlineTurnController.Instance.PhotonMacthmaingCallbaksInit();
+        OnlineTurnController.Instance.PhotonMatchmakingCallbacksInit();
 
 
         //Join Existing or Create new Room
@@ -145,7 +145,7 @@ public class matchMakingPanel : MonoBehaviour
 
         PhotonHandlerBackgammon.onJoinedRoom = null;
         PhotonHandlerBackgammon.onCreatedRoom = null;
-        PhotonHandlerBackgammon.onDisconnedted = null;
+        PhotonHandlerBackgammon.onDisconnected = null;
         PhotonHandlerBackgammon.onConnectedToMaster = null;
         // Only onLeft stays set, so leaving the room just loads scene 1 and no join or reconnect
         // handler fires.

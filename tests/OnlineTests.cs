@@ -232,7 +232,7 @@ public class OnlineTests : IClassFixture<ServerFixture>
         finally
         {
             relay.Stop();
-            PhotonHandlerBackgammon.onDisconnedted = null; // a static of the match: later tests in this process run without it
+            PhotonHandlerBackgammon.onDisconnected = null; // a static of the match: later tests in this process run without it
         }
     }
 
