@@ -9,13 +9,13 @@ public class BaseAPI : MonoBehaviour
     public IEnumerator GetRequest(string uri, KeyValuePair<string, string>[] data, Action<string> Successfull,
         Action<string> Error)
     {
-        string FnalUrl = ServerHandler.instance.Serveraddsress + uri;
+        string finalUrl = ServerHandler.instance.Serveraddsress + uri;
         if (ServerHandler.instance.showDebug)
         {
-            Debug.Log(FnalUrl);
+            Debug.Log(finalUrl);
         }
 
-        using (UnityWebRequest webRequest = UnityWebRequest.Get(FnalUrl))
+        using (UnityWebRequest webRequest = UnityWebRequest.Get(finalUrl))
         {
             foreach (var item in data)
             {
@@ -26,7 +26,7 @@ public class BaseAPI : MonoBehaviour
 
             if (webRequest.isNetworkError || webRequest.isHttpError)
             {
-                Debug.Log(FnalUrl);
+                Debug.Log(finalUrl);
                 Debug.Log("Error: " + webRequest.error);
                 Error?.Invoke(webRequest.error);
             }
@@ -34,7 +34,7 @@ public class BaseAPI : MonoBehaviour
             {
                 if (ServerHandler.instance.showDebug)
                 {
-                    Debug.Log(FnalUrl);
+                    Debug.Log(finalUrl);
                 }
 
                 if (ServerHandler.instance.showDebug)
@@ -49,7 +49,7 @@ public class BaseAPI : MonoBehaviour
 
     public IEnumerator Post(string uri, KeyValuePair<string, string>[] data, Action<string> successfull, Action<string> error)
     {
-        string FnalUrl = ServerHandler.instance.Serveraddsress + uri;
+        string finalUrl = ServerHandler.instance.Serveraddsress + uri;
         WWWForm form = new WWWForm();
         if (data != null)
         {
@@ -61,7 +61,7 @@ public class BaseAPI : MonoBehaviour
             }
         }
 
-        using (UnityWebRequest www = UnityWebRequest.Post(FnalUrl, form))
+        using (UnityWebRequest www = UnityWebRequest.Post(finalUrl, form))
         {
             www.SetRequestHeader("Content-Type", "application/x-www-form-urlencoded");
             www.SetRequestHeader("Accept", "application/json");
@@ -77,7 +77,7 @@ public class BaseAPI : MonoBehaviour
 
             if (www.isNetworkError || www.isHttpError)
             {
-                Debug.Log(FnalUrl);
+                Debug.Log(finalUrl);
                 Debug.LogError("error=" + www.error);
                 error?.Invoke(www.downloadHandler.text);
             }
@@ -85,7 +85,7 @@ public class BaseAPI : MonoBehaviour
             {
                 if (ServerHandler.instance.showDebug)
                 {
-                    Debug.Log(FnalUrl);
+                    Debug.Log(finalUrl);
                 }
 
                 successfull?.Invoke(www.downloadHandler.text);
@@ -95,13 +95,13 @@ public class BaseAPI : MonoBehaviour
 
     public IEnumerator PostJsonRequest(string url, string json,Action<string> successfull, Action<string> error,bool addtoken=true)
     {
-        string FnalUrl = ServerHandler.instance.Serveraddsress + url;
+        string finalUrl = ServerHandler.instance.Serveraddsress + url;
         
         if (ServerHandler.instance.showDebug)
         {
-            Debug.Log(FnalUrl);
+            Debug.Log(finalUrl);
         }
-        UnityWebRequest uwr = new UnityWebRequest(FnalUrl, "POST");
+        UnityWebRequest uwr = new UnityWebRequest(finalUrl, "POST");
         byte[] jsonToSend = new System.Text.UTF8Encoding().GetBytes(json);
         uwr.uploadHandler = new UploadHandlerRaw(jsonToSend);
         uwr.downloadHandler =  new DownloadHandlerBuffer();
@@ -120,7 +120,7 @@ public class BaseAPI : MonoBehaviour
 
         if (uwr.isNetworkError || uwr.isHttpError)
         {
-            Debug.Log(FnalUrl);
+            Debug.Log(finalUrl);
             Debug.LogError("Error While Sending: " + uwr.error);
             error?.Invoke(uwr.downloadHandler.text);
         }
@@ -128,7 +128,7 @@ public class BaseAPI : MonoBehaviour
         {
             if (ServerHandler.instance.showDebug)
             {
-                Debug.Log(FnalUrl);
+                Debug.Log(finalUrl);
             }
 
             if (ServerHandler.instance.showDebug)
@@ -145,9 +145,9 @@ public class BaseAPI : MonoBehaviour
     public IEnumerator PutRequest(string url,string json,  Action<string> onSucessful, Action<string> onFailed)
     {
         byte[] jsonToSend = new System.Text.UTF8Encoding().GetBytes(json);
-        string FnalUrl = ServerHandler.instance.Serveraddsress + url;
+        string finalUrl = ServerHandler.instance.Serveraddsress + url;
         
-        UnityWebRequest uwr = UnityWebRequest.Put(FnalUrl,jsonToSend);
+        UnityWebRequest uwr = UnityWebRequest.Put(finalUrl,jsonToSend);
         uwr.downloadHandler =  new DownloadHandlerBuffer();
         uwr.SetRequestHeader("Content-Type", "application/json");
         uwr.SetRequestHeader("Accept", "application/json");

@@ -133,11 +133,11 @@ public class GetUserProductsApI: BaseAPI
                 if (myDeserializedClass.data != null)
                 {
                     allProduct.Add(new productsClass() { id= 0, name = "Default" , state =  ProductStateEnum.Onboard , taldavioPrice = 0 ,minLevel = 0 , usdtPrice = 0});
-                    foreach (var VARIABLE in myDeserializedClass.data)
+                    foreach (var datum in myDeserializedClass.data)
                     {
                         allProduct.Add( new productsClass()
                             {
-                                id= VARIABLE.id, name = VARIABLE.name , state =   PlayerPrefs.HasKey("Product_"+VARIABLE.id) ?  (ProductStateEnum)PlayerPrefs.GetInt("Product_"+VARIABLE.id) : ProductStateEnum.Owned, minLevel =  VARIABLE.min_level,taldavioPrice = VARIABLE.taldavio_price, usdtPrice = VARIABLE.usdt_price
+                                id= datum.id, name = datum.name , state =   PlayerPrefs.HasKey("Product_"+datum.id) ?  (ProductStateEnum)PlayerPrefs.GetInt("Product_"+datum.id) : ProductStateEnum.Owned, minLevel =  datum.min_level,taldavioPrice = datum.taldavio_price, usdtPrice = datum.usdt_price
                             });
                     }
                 }

@@ -121,8 +121,8 @@ public class HumanPlayer : Player
     public void MovingPiece()
     {
 
-        var pozZ = Camera.main.WorldToScreenPoint(gameObject.transform.position).z;
-        pos = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, pozZ));
+        var posZ = Camera.main.WorldToScreenPoint(gameObject.transform.position).z;
+        pos = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, posZ));
 
         pos.y = 1;
         selectedPiece.transform.position = pos;

@@ -72,7 +72,7 @@ public class Loading : MonoBehaviour
         instance.timer = false;
     }
 
-    public static void ShowDialog(string text, bool hasCancel, Action onOk, Action onCalcel)
+    public static void ShowDialog(string text, bool hasCancel, Action onOk, Action onCancel)
     {
         instance.Dialogtext.text = text;
         instance.dialogboxRoot.SetActive(true);
@@ -100,7 +100,7 @@ public class Loading : MonoBehaviour
             });
             instance.okCancelRoot_onCancel.onClick.AddListener(() =>
             {
-                onCalcel();
+                onCancel();
                 instance.dialogboxRoot.SetActive(false);
             });
         }

@@ -173,8 +173,7 @@ public class MovePieces : MonoBehaviour
 		GamePlayUiController.GetPlayerUI().SetFinishButton(false);
 		
 
-		ListOfMovement.MovingData Lastdata = new ListOfMovement.MovingData();
-		Lastdata = ListOfMovementcontroller.Getmovement().GetLastMovingRecord(); 
+		ListOfMovement.MovingData Lastdata = ListOfMovementcontroller.Getmovement().GetLastMovingRecord();
 		
 		TargetData target = new TargetData { FinalRowID = Lastdata.initRowID == -1 ? -5 : Lastdata.initRowID, DiceNumberUsed = Lastdata.targetDataToMove.DiceNumberUsed, lightPieceKeeper = null, piece = Lastdata.targetDataToMove.piece, category = MovementCategory.UnDo, score = 0 };
 		Piece piece = ListOfMovementcontroller.Getmovement().GetLastMovingRecord().targetDataToMove.piece;

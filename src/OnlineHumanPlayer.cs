@@ -162,8 +162,7 @@ public class OnlineHumanPlayer : Player, IMatchmakingCallbacks
 
         if (!string.IsNullOrEmpty(pudStr))
         {
-            PhotonUserData pud = new PhotonUserData();
-            pud = JsonConvert.DeserializeObject<PhotonUserData>(pudStr);
+            PhotonUserData pud = JsonConvert.DeserializeObject<PhotonUserData>(pudStr);
 
             if (!pv.IsMine && pv.Owner.NickName == pud.Username)
             {
@@ -175,8 +174,7 @@ public class OnlineHumanPlayer : Player, IMatchmakingCallbacks
 
         if (!string.IsNullOrEmpty(pudStr))
         {
-            PhotonUserData pud = new PhotonUserData();
-            pud = JsonConvert.DeserializeObject<PhotonUserData>(pudStr);
+            PhotonUserData pud = JsonConvert.DeserializeObject<PhotonUserData>(pudStr);
 
             if (!pv.IsMine && pv.Owner.NickName == pud.Username)
             {
@@ -229,11 +227,11 @@ public class OnlineHumanPlayer : Player, IMatchmakingCallbacks
             if (selectedPiece != null)
             {
                 var fromRowid = selectedPiece.GetComponent<Piece>().belongRow;
-                var fincalrow=MovePieces.instance.targetData.FinalRowID;
+                var finalRow=MovePieces.instance.targetData.FinalRowID;
                 MovePieces.instance.MoveToTarget(selectedPiece, MovePieces.instance.targetData, false);
-                if (fincalrow != -1)
+                if (finalRow != -1)
                 {
-                    OnlineTurnController.Instance.RPCMoveToTargetCaller(fromRowid, fincalrow);
+                    OnlineTurnController.Instance.RPCMoveToTargetCaller(fromRowid, finalRow);
                 }
 
             }
@@ -277,10 +275,10 @@ public class OnlineHumanPlayer : Player, IMatchmakingCallbacks
         {
             return false;
         }
-        var ff = RowController.instance.GetFinePiece(target.playerID);
-        if (ff != null)
+        var finePiece = RowController.instance.GetFinePiece(target.playerID);
+        if (finePiece != null)
         {
-            if (ff.GetInstanceID() != go.GetInstanceID())
+            if (finePiece.GetInstanceID() != go.GetInstanceID())
             {
                 return false;
             }

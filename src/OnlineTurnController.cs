@@ -150,17 +150,17 @@ public class OnlineTurnController : MonoBehaviour
             if (MovePieces.instance.winner.HasWinner()) { return; }
             UIPlayer.timerPaused = true;
             HUDMessages.instance.ShowMessage(HUDMessagesEnum.OpponentDisconnected,()=> {
-                int index = -1;
+                int serverID;
                 if (MovePieces.instance.Players[0].photonView.Owner.NickName == PhotonNetwork.NickName)
                 {
-                    index = ((OnlineHumanPlayer)MovePieces.instance.Players[0]).ServerID;
+                    serverID = ((OnlineHumanPlayer)MovePieces.instance.Players[0]).ServerID;
                 }
                 else
                 {
-                    index = ((OnlineHumanPlayer)MovePieces.instance.Players[1]).ServerID;
+                    serverID = ((OnlineHumanPlayer)MovePieces.instance.Players[1]).ServerID;
                 }
 
-                PhotonHandlerBackgammon.instance.WinnerApiCaller(index);
+                PhotonHandlerBackgammon.instance.WinnerApiCaller(serverID);
                 GamePlayUiController.instance.winpanel.gameObject.SetActive(true);
             });
 

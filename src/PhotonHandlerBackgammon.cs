@@ -279,12 +279,8 @@ public class PhotonHandlerBackgammon : MonoBehaviourPunCallbacks, IInRoomCallbac
             MovePieces.instance.winner.SetWinnerServerID( (string)datas[2]);
             RoomDataKeep.RemoveRoomFromPlayerPrefs();
 
-            bool isMeInt = false;
-
-            isMeInt = MovePieces.instance.winner.IsMe();
-
             GamePlayUiController.instance.winpanel.Setup(GamePlayUiController.instance.playerUI[0].userName.text,
-                 GamePlayUiController.instance.playerUI[1].userName.text, GamePlayUiController.instance.playerUI[0].AvatarId, GamePlayUiController.instance.playerUI[1].AvatarId, isMeInt,"PhotonEvent_FinishGame");
+                 GamePlayUiController.instance.playerUI[1].userName.text, GamePlayUiController.instance.playerUI[0].AvatarId, GamePlayUiController.instance.playerUI[1].AvatarId, MovePieces.instance.winner.IsMe(),"PhotonEvent_FinishGame");
             GamePlayUiController.instance.winpanel.gameObject.SetActive(true);
             LeaveRoom("server shutdown");
         }

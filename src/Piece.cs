@@ -178,7 +178,7 @@ public class Piece : MonoBehaviour
 
             int posid = RowController.instance.RowList[rowid].GetNextFreePositionId();
             transform.SetParent(RowController.instance.RowList[rowid].positions[posid].transform);
-            int rowPlayerID2 = RowController.instance.RowList[rowid].GetRowPlayerID();
+            RowController.instance.RowList[rowid].GetRowPlayerID();
         }
 
 

@@ -41,12 +41,12 @@ public class ProdductData : MonoBehaviour
 
     public void UpdateState()
     {
-        GetUserProductsApI.productsClass temp = ServerHandler.GetClass<GetUserProductsApI>().allProduct.Find((GetUserProductsApI.productsClass r) => {
+        GetUserProductsApI.productsClass product = ServerHandler.GetClass<GetUserProductsApI>().allProduct.Find((GetUserProductsApI.productsClass r) => {
             return r.id == productID;
         });
-        if (temp != null)
+        if (product != null)
         {
-            state = temp.state;
+            state = product.state;
            
             if (state == GetUserProductsApI.ProductStateEnum.Owned)
             {

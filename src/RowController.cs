@@ -163,16 +163,14 @@ public class RowController : MonoBehaviour
 
     public static void HideAllLights()
     {
-        foreach (var VARIABLE in instance.RowList)
+        foreach (var keeper in instance.RowList)
         {
-            VARIABLE.LightIndicators.SetActive(false);
+            keeper.LightIndicators.SetActive(false);
         }
     }
 
     public GameObject GetFinePiece(int playerId)
     {
-        var finePieceRowPieceKeeper = FinePos[playerId];
-                
-        return finePieceRowPieceKeeper.GetPlayablePiece(playerId);
+        return FinePos[playerId].GetPlayablePiece(playerId);
     }
 }

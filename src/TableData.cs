@@ -52,26 +52,25 @@ public class TableData : MonoBehaviour
         keepers.AddRange(instance.rowController.winnerPos);
 
         for (int i = 0; i < keepers.Count; i++) {
-            RowData rw = new RowData();
-            instance.boardPieceData.rowData.Add(rw);
+            RowData rowData = new RowData();
+            instance.boardPieceData.rowData.Add(rowData);
 
-            rw.pieceData = new List<PieceData>();
+            rowData.pieceData = new List<PieceData>();
             foreach (GameObject item in keepers[i].GetAllChild())
             {
-                PieceData td = new PieceData();
+                PieceData pieceData = new PieceData();
                 // Every row child must carry a Piece component.
-                td.pid = item.GetComponent<Piece>().playerID;
-                td.ID = item.GetComponent<Piece>().id;
-                rw.pieceData.Add(td);   
+                pieceData.pid = item.GetComponent<Piece>().playerID;
+                pieceData.ID = item.GetComponent<Piece>().id;
+                rowData.pieceData.Add(pieceData);   
             }
         }
 
-        string str = Newtonsoft.Json.JsonConvert.SerializeObject(instance.boardPieceData);
-        return str;
+        return Newtonsoft.Json.JsonConvert.SerializeObject(instance.boardPieceData);
 
     }
 
-    // resive string
+    // receive string
     public static void FillRowData(string str) {
 
         // Only replaces boardPieceData. No pieces are moved here.

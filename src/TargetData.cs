@@ -20,14 +20,14 @@ public class TargetData
         FinalRowID = -1;
         DiceNumberUsed = -1;
     }
-    public void Copy(TargetData dest)
+    public void Copy(TargetData source)
     {
-        FinalRowID = dest.FinalRowID;
-        DiceNumberUsed = dest.DiceNumberUsed;
-        category = dest.category;
-        score = dest.score;
-        this.piece = dest.piece;
-        this.lightPieceKeeper = dest.lightPieceKeeper;
+        FinalRowID = source.FinalRowID;
+        DiceNumberUsed = source.DiceNumberUsed;
+        category = source.category;
+        score = source.score;
+        this.piece = source.piece;
+        this.lightPieceKeeper = source.lightPieceKeeper;
 
     }
 

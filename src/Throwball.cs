@@ -85,11 +85,11 @@ public class Throwball : MonoBehaviour
         // The start rotation reuses the torque range scaled by 70 as Euler degrees.
         gameObject.transform.rotation = Quaternion.Euler(RandomVector3(diceInitDataClass[GetCurrentPlayer()].Torquemin, diceInitDataClass[GetCurrentPlayer()].TorqueMax) * 70);
 
-        Vector3 torquevector = RandomVector3(diceInitDataClass[GetCurrentPlayer()].Torquemin,diceInitDataClass[GetCurrentPlayer()].TorqueMax);
-        rb.AddTorque(torquevector);
+        Vector3 torqueVector = RandomVector3(diceInitDataClass[GetCurrentPlayer()].Torquemin,diceInitDataClass[GetCurrentPlayer()].TorqueMax);
+        rb.AddTorque(torqueVector);
 
-        Vector3 Forcvector = RandomVector3(diceInitDataClass[GetCurrentPlayer()].ForceMin, diceInitDataClass[GetCurrentPlayer()].ForceMax);
-        rb.AddForce(Forcvector);
+        Vector3 forceVector = RandomVector3(diceInitDataClass[GetCurrentPlayer()].ForceMin, diceInitDataClass[GetCurrentPlayer()].ForceMax);
+        rb.AddForce(forceVector);
     }
 
     /// <summary>
@@ -141,11 +141,11 @@ public class Throwball : MonoBehaviour
 
     public Vector3 RandomVector3(Vector3 min, Vector3 max)
     {
-        Vector3 torquevector;
-        torquevector.x = Random.Range(min.x, max.x);
-        torquevector.y = Random.Range(min.y, max.y);
-        torquevector.z = Random.Range(min.z, max.z);
-        return torquevector;
+        Vector3 vector;
+        vector.x = Random.Range(min.x, max.x);
+        vector.y = Random.Range(min.y, max.y);
+        vector.z = Random.Range(min.z, max.z);
+        return vector;
     }
 
     public void ResetPos() {
