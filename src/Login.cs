@@ -33,7 +33,7 @@ public class Login : BaseAPI
             ServerHandler.GetClass<GetUserWalletAPI>().GetUserWalletFunc(null, null);
             Debug.Log("2");
             ServerHandler.GetClass<BuyProductAPI>().BuyProduct("2005", null, null);
-            PlayerPrefs.SetInt("Product_0", 1);
+            PlayerPrefs.SetInt("Product_0", (int)GetUserProductsApI.ProductStateEnum.Onboard);
 
         }), (str) =>
         {
@@ -120,7 +120,7 @@ public class Login : BaseAPI
             // requests. ServerHandler.Start reloads it from "token" on the next launch.
             ServerHandler.instance.SetToken(userData.Data.token);
             SaveUserdataToPlayerPrefs(userData);
-            PlayerPrefs.SetInt("Product_0", 1);
+            PlayerPrefs.SetInt("Product_0", (int)GetUserProductsApI.ProductStateEnum.Onboard);
             onSucessful(txt);
 
         }), (str) =>

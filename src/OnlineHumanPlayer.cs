@@ -286,7 +286,7 @@ public class OnlineHumanPlayer : Player, IMatchmakingCallbacks
         }
         if (target.belongRow >= 0 && target.belongRow < 24)
         {
-            PieceKeeper pk = RowController.instance.RowList[(int)target.belongRow];
+            PieceKeeper pk = RowController.instance.RowList[target.belongRow];
             if (go.GetInstanceID() != pk.GetPlayablePiece(target.playerID).GetInstanceID())
             {
                 return false;

@@ -182,7 +182,7 @@ public class OnlineTurnController : MonoBehaviour
             if (((OnlineHumanPlayer)p).pv.Owner.NickName== Nickname)
             {
 
-                MovePieces.instance.roundData.currentPlayerID = ((OnlineHumanPlayer)p).ID;
+                MovePieces.instance.roundData.currentPlayerID = p.ID;
             }
         }
         
@@ -302,7 +302,7 @@ public class OnlineTurnController : MonoBehaviour
         object[] datacont = { GameController.instance.bet.ToString(), PhotonNetwork.CurrentRoom.Name,((OnlineHumanPlayer)MovePieces.instance.Players[0]).ServerID.ToString(), ((OnlineHumanPlayer)MovePieces.instance.Players[1]).ServerID.ToString() };
 
         RaiseEventOptions options = new RaiseEventOptions { Receivers = ReceiverGroup.All };
-        PhotonNetwork.RaiseEvent(1, datacont, options, ExitGames.Client.Photon.SendOptions.SendReliable);
+        PhotonNetwork.RaiseEvent(PhotonHandlerBackgammon.PhotonEvent_SendStartGame, datacont, options, ExitGames.Client.Photon.SendOptions.SendReliable);
 
 
 
@@ -312,7 +312,7 @@ public class OnlineTurnController : MonoBehaviour
 
 
         Debug.Log("----------------startmatch");
-        PhotonHandlerBackgammon.instance.RaiseEvent(4, new object[] { "" });
+        PhotonHandlerBackgammon.instance.RaiseEvent(PhotonHandlerBackgammon.PhotonEvent_StartGame, new object[] { "" });
         (MovePieces.instance.Players[0] as OnlineHumanPlayer).OnMatchStart?.Invoke();
         pv.RPC("MatchMakingHandler", RpcTarget.All);
 

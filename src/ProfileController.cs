@@ -51,7 +51,7 @@ public class ProfileController : MonoBehaviour,IMenuPageHandler
         bakground.SetActive(true);
         gameObject.SetActive(true);
         root.transform.localScale = Vector3.zero;
-        LeanTween.scale(root, new Vector3(1, 1, 1), 0.5f).setEase(ShowProfileEase);
+        LeanTween.scale(root, Vector3.one, 0.5f).setEase(ShowProfileEase);
         UpdateAvatar();
         Level.text = "level :" + ServerHandler.GetClass<GetownDataApi>().level;
         userName.text = ServerHandler.GetClass<GetownDataApi>().usernameUI;
@@ -76,7 +76,7 @@ public class ProfileController : MonoBehaviour,IMenuPageHandler
     {
         bakground.SetActive(false);
         root.transform.localScale = Vector3.one;
-        LeanTween.scale(root, new Vector3(0, 0, 0), 0.3f).setEase(ShowProfileEase).setOnComplete(() =>
+        LeanTween.scale(root, Vector3.zero, 0.3f).setEase(ShowProfileEase).setOnComplete(() =>
         {
             gameObject.SetActive(false);
         });

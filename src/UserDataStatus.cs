@@ -70,15 +70,15 @@ public class UserDataStatus : MonoBehaviour
         // losses show 1, no games blank.
         if (loseCount != 0)
         {
-            winRatio.text = (((float)wonCount / (float)loseCount)).ToString();
+            winRatio.text = ((float)wonCount / loseCount).ToString();
         }
         else if (wonCount != 0)
         {
-            winRatio.text = ("1");
+            winRatio.text = "1";
         }
         else
         {
-            winRatio.text = ("");
+            winRatio.text = "";
         }
         totalGames.text = (wonCount + loseCount).ToString();
     }
