@@ -14,7 +14,7 @@ public class HumanPlayer : Player
     void Start()
     {
         
-        UI = GamePlayUiController.instance.playerUI[ID]; ;
+        UI = GamePlayUiController.instance.playerUI[ID];
         UI.UIofPlayer = this;
         UI.SetPlayerName(UserNameUI, ServerHandler.GetClass<GetownDataApi>().level.ToString());
     }

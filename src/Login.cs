@@ -74,8 +74,6 @@ public class Login : BaseAPI
     {
         PlayerPrefs.SetString("userName", _userData.Data.Name);
         PlayerPrefs.SetInt("userID", _userData.Data.ID);
-        PlayerPrefs.SetString("userName", _userData.Data.Name);
-        PlayerPrefs.SetString("userName", _userData.Data.Name);
 
     }
 

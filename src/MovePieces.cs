@@ -180,7 +180,7 @@ public class MovePieces : MonoBehaviour
 		if (OnlineTurnController.Instance.inOnlineGame)
         {
 
-            //undo prameters
+            //undo parameters
             int fromRowId = piece.belongRow;
             int toRowId = target.FinalRowID;
             OnlineTurnController.Instance.UndoRpcCaller(fromRowId, toRowId);
@@ -211,7 +211,7 @@ public class MovePieces : MonoBehaviour
 
         if (OnlineTurnController.Instance.inOnlineGame)
         {
-            //undo prameters
+            //undo parameters
             int fromRowId = piece.belongRow;
             int toRowId = target.FinalRowID;
             OnlineTurnController.Instance.UndoRpcCaller(fromRowId, toRowId);
@@ -335,7 +335,7 @@ public class MovePieces : MonoBehaviour
 
     public bool WinConditionforPlayer(int i)
     {
-        return ( PieceKeeper.GetCountOfPlayablePieces(i) == 0);
+        return PieceKeeper.GetCountOfPlayablePieces(i) == 0;
     }
 
 

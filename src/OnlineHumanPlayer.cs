@@ -48,7 +48,7 @@ public class OnlineHumanPlayer : Player, IMatchmakingCallbacks
         }
 
 
-        gameObject.name = $"op" + (pv.Owner.NickName) + ((pv.IsMine) ? "mine" : "") + (pv.Owner.IsMasterClient ? "Master" : "");
+        gameObject.name = "op" + pv.Owner.NickName + (pv.IsMine ? "mine" : "") + (pv.Owner.IsMasterClient ? "Master" : "");
 
         isLocal = pv.IsMine;
 

@@ -79,9 +79,7 @@ public class OnlineTurnController : MonoBehaviour
     {
         PhotonHandlerBackgammon.onJoinedRoom = () =>
         {
-            Debug.Log("onJoinedRoom"+PhotonNetwork.CurrentRoom.PlayerCount)
-
-            ;
+            Debug.Log("onJoinedRoom"+PhotonNetwork.CurrentRoom.PlayerCount);
 
             InitOnlineGame();
             inOnlineGame = true;

@@ -63,7 +63,7 @@ public class RowController : MonoBehaviour
             RowList.Add(pieceKeeper);
             pieceKeeper.RowId = i;
 
-            int count = (rowInitData[i].count);
+            int count = rowInitData[i].count;
             
             if (!OnlineTurnController.Instance.inOnlineGame) //offline game
             {

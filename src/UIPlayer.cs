@@ -184,7 +184,7 @@ public class UIPlayer : MonoBehaviour
         SetRollButton(false);
         PenaltyTimer.gameObject.SetActive(false);
 
-        // send photom //
+        // send to photon //
         // fill string
         string boardData = TableData.FillBoardPieceData();
 

@@ -61,9 +61,7 @@ public class matchMakingPanel : MonoBehaviour
         Cancel.interactable = false;
 
 
-        instance.User2Image.sprite = (user2Image);
-        Cancel.interactable = false;
-        search.interactable = false;
+        instance.User2Image.sprite = user2Image;
         close.interactable = false;
 
     }
