@@ -15,7 +15,7 @@ public class BezierController : MonoBehaviour
     [SerializeField] BezierWalkerWithTime bezierWalkerWithTime;
 
     public List<BezierMovingData> bezierMovingData;
-    Action OnListEmtyAction = null;
+    Action OnListEmptyAction = null;
     public static BezierController instance;
 
     void Start()
@@ -48,7 +48,7 @@ public class BezierController : MonoBehaviour
             if (bezierMovingData.Count > 0)
             {
                 // Arms the drain callback, so OnlistEmpty runs once after the queue empties.
-                OnListEmtyAction = OnlistEmpty;
+                OnListEmptyAction = OnlistEmpty;
 
                 BezierMovingData data = bezierMovingData[0];
 
@@ -79,10 +79,10 @@ public class BezierController : MonoBehaviour
 
                 bezierMovingData.Remove(data);
             }
-            else if (OnListEmtyAction != null)
+            else if (OnListEmptyAction != null)
             {
-                OnListEmtyAction();
-                OnListEmtyAction = null;
+                OnListEmptyAction();
+                OnListEmptyAction = null;
 
             }
 
@@ -102,10 +102,10 @@ public class BezierController : MonoBehaviour
         public System.Action Onfinished;
 
 
-        public BezierMovingData(Vector3 _initPoint, Vector3 _endtPoint, GameObject _piece, System.Action finished, Vector3 startRot, Vector3 endRot)
+        public BezierMovingData(Vector3 _initPoint, Vector3 _endPoint, GameObject _piece, System.Action finished, Vector3 startRot, Vector3 endRot)
         {
             initPoint = _initPoint;
-            endtPoint = _endtPoint;
+            endtPoint = _endPoint;
             // The control point sits halfway in x and z at a fixed height, e.g. (0,0,0) to (4,0,2)
             // gives (2,1.2,1).
             Vector3 temp = Vector3.Lerp(_initPoint, endtPoint, .5f);

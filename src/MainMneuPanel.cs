@@ -107,10 +107,10 @@ public class MainMneuPanel : MonoBehaviour
             go.SetActive(true);
         }
         scroll.GoToNextPanel();
-        int currentpanell = scroll.CurrentPanel + 1;
+        int currentPanel = scroll.CurrentPanel + 1;
 
-        rightButton.SetActive(currentpanell < 2);
-        leftButton.SetActive(currentpanell > 0);
+        rightButton.SetActive(currentPanel < 2);
+        leftButton.SetActive(currentPanel > 0);
     }
     public void gotoprevPannel()
     {
@@ -120,10 +120,10 @@ public class MainMneuPanel : MonoBehaviour
             go.SetActive(true);
         }
         scroll.GoToPreviousPanel();
-        int currentpanell = scroll.CurrentPanel - 1;
+        int currentPanel = scroll.CurrentPanel - 1;
 
-        rightButton.SetActive(currentpanell < 2);
-        leftButton.SetActive(currentpanell > 0);
+        rightButton.SetActive(currentPanel < 2);
+        leftButton.SetActive(currentPanel > 0);
     }
     public void hideotherpages()
     {

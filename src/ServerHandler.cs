@@ -18,8 +18,8 @@ public class ServerHandler : MonoBehaviour
 
     public static T GetClass<T>() where T : MonoBehaviour
     {
-        T tmp = instance.GetComponent<T>();
-        if (tmp != null) { return tmp; }
+        T component = instance.GetComponent<T>();
+        if (component != null) { return component; }
         else { return instance.gameObject.AddComponent<T>(); }
     }
 
