@@ -92,7 +92,6 @@ public class Piece : MonoBehaviour
 
             int posid= RowController.instance.RowList[rowid].GetNextFreePositionId();
             transform.SetParent(RowController.instance.RowList[rowid].positions[posid].transform);
-            RowController.instance.RowList[rowid].GetRowPlayerID();
 
         }
 
@@ -178,7 +177,6 @@ public class Piece : MonoBehaviour
 
             int posid = RowController.instance.RowList[rowid].GetNextFreePositionId();
             transform.SetParent(RowController.instance.RowList[rowid].positions[posid].transform);
-            RowController.instance.RowList[rowid].GetRowPlayerID();
         }
 
 
